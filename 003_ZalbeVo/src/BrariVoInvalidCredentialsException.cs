@@ -1,0 +1,46 @@
+using System;
+using System.Net;
+
+namespace ZalbeVo
+{
+    /// <summary>
+    /// Wraps a WebException with the fixed message "Invalid credentials."; trace, source, data and
+    /// help link come from that WebException.
+    /// </summary>
+    public class BrariVoInvalidCredentialsException : Exception
+    {
+        public override string StackTrace
+        {
+            get
+            {
+                return InnerException?.StackTrace;
+            }
+        }
+
+        public override string Source
+        {
+            get
+            {
+                return InnerException?.Source;
+            }
+        }
+
+        public override System.Collections.IDictionary Data
+        {
+            get
+            {
+                return InnerException?.Data;
+            }
+        }
+
+        public override string HelpLink
+        {
+            get
+            {
+                return InnerException?.HelpLink;
+            }
+        }
+
+        public BrariVoInvalidCredentialsException(WebException webException) : base("Invalid credentials.", webException) { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrariVo.Common.Environment
+{
+    /// <summary>
+    /// Plays a sound when an upload completes.
+    /// </summary>
+    public interface ISoundService
+    {
+        void DropUploaded();
+    }
+}

@@ -1,0 +1,9 @@
+namespace BrariVo.Common.RecordingV2
+{
+    public enum Alignment
+    {
+        Start,
+        Center,
+        End
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrariVo.Common.RecordingV2
+{
+    /// <summary>
+    /// FFMpeg is the only writer kind at present.
+    /// </summary>
+    public enum VideoWriterKind
+    {
+        FFMpeg
+    }
+}

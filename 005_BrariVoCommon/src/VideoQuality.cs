@@ -1,0 +1,12 @@
+namespace BrariVo.Common
+{
+	/// <summary>
+	/// Output kind for screen recordings.
+	/// </summary>
+	public enum VideoQuality
+	{
+		Gif,
+
+		HD
+	}
+}
