@@ -108,7 +108,7 @@ namespace ZalbeVo
                         }
                     }
 
-                    string strPasswordProtected = getAttribute(data, "private");
+                    string strPasswordProtected = getAttribute(data, "password_protected");
                     bool boolPasswordProtected;
                     if (!string.IsNullOrEmpty(strPasswordProtected))
                     {

@@ -16,14 +16,9 @@ using System.Windows;
 using System.Windows.Controls;
 using BrariVo.Common.Model;
 using System.Windows.Input;
-using BrariVo.Common.Network;
-using BrariVo.Common.Plugin;
-using BrariVo.SDK;
-using BrariVo.UI.Commands;
 using BrariVo.UI.Views;
 using Unity.Lifetime;
 using BrariVo.Common.UserInterface;
-using BrariVo.Common.UserInterface.Commands;
 using BrariVo.Common.UserInterface.Tracking;
 using BrariVo.UI.Common;
 using BrariVo.UI.Viewer.Shapes;
@@ -36,7 +31,6 @@ using Path = System.IO.Path;
 using Point = System.Windows.Point;
 
 using Unity.Resolution;
-using ContentType = BrariVo.UI.Common.ContentType;
 using System.Drawing.Imaging;
 using BrariVo.UI.Viewer.Controls;
 

@@ -349,7 +349,7 @@ namespace BrariVo.Data.Core
 
                 if (string.IsNullOrEmpty(message))
                 {
-                    message = "Your app version is no longer supporter. Please update.";
+                    message = "Your app version is no longer supported. Please update.";
                 }
                 else
                 {

@@ -59,6 +59,19 @@ namespace BrariVo.Data.Model
         /// <summary>
         /// The drop was uploaded from the webcam.
         /// </summary>
-        webcam_image=9
+        webcam_image=9,
+
+        // Sources named by the Windows client; their names are sent as they are.
+        Text=10,
+        Clipboard=11,
+        ClipboardEntry=12,
+        DraggedFile=13,
+        ScreenShot=14,
+        ScreenHotkeyImage=15,
+        VideoRecordFile=16,
+        PrintScreen=17,
+        Flyout=18,
+        DragDrop=19,
+        Content=20
         }
 }

@@ -7,7 +7,7 @@ using BrariVo.Data.Exceptions;
 using ZalbeVo;
 using Newtonsoft.Json.Linq;
 using RestSharp;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 
 namespace BrariVo.Data.Services
 {

@@ -186,7 +186,7 @@ namespace BrariVo.Data.Services
             request.AddHeader("content-type", "application/json");
             // The token is read on every request, so a token refreshed in the context is picked up
             // without recreating the service.
-            request.AddHeader("authorization", "Bearer " + BrariVoContext.Get().JWTToken);
+            request.AddHeader("authorization", "Bearer " + _contextLocator.Get().JWTToken);
         }
     }
 

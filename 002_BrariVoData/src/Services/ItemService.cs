@@ -87,7 +87,7 @@ namespace BrariVo.Data.Services
             // shared client's base address untouched.
             var client = GetClient(true);
             client.BaseUrl = new Uri($"https://{host}");
-            var cxt = ContextLocator.Get();
+            var cxt = _contextLocator.Get();
             // The auth token is added by hand because this client was built outside the usual
             // request path.
             AddAuthToken(client, cxt.Token);

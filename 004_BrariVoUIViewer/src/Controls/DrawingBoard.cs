@@ -105,9 +105,9 @@ namespace BrariVo.UI.Viewer.Controls
 
         public IEnumerable<ShapeBox> GetShapes()
         {
-            // The match is on the exact type, so the crop tool never counts as a shape, but a
-            // subclass of CropTool would.
-            return ShapeContainer.Children.OfType<ShapeBox>().Where(x => x.GetType() != typeof(CropTool));
+            // The match is on the exact type, so the crop shape never counts as a shape, but a
+            // subclass of CropShape would.
+            return ShapeContainer.Children.OfType<ShapeBox>().Where(x => x.GetType() != typeof(CropShape));
         }
 
         public IUnityContainer DIContainer

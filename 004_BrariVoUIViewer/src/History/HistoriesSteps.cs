@@ -76,14 +76,13 @@ namespace BrariVo.UI.Viewer.History
         public override void Undo()
         {
             base.Undo();
-            // Moves by before minus after; e.g. start 10 and after 25 moves by -15 on undo.
-            _shape.Move(_after.Start - _before.Start);
+            _shape.Resizer.Apply(_before.Start, _before.End);
         }
 
         public override void Redo()
         {
             base.Redo();
-            _shape.Move(_before.Start - _after.Start);
+            _shape.Resizer.Apply(_after.Start, _after.End);
         }
     }
 

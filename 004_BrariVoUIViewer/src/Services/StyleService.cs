@@ -1,4 +1,3 @@
-using BrariVo.UI.Viewer.Common;
 using BrariVo.UI.Viewer.Shapes;
 using BrariVo.UI.Viewer.Styles;
 using BrariVo.UI.Viewer.Tools;

@@ -13,7 +13,7 @@ namespace BrariVo.UI.Viewer.Tools
     {
         public CircleTool() : base(ToolKey.Circle)
         {
-            Shortcut = Key.O;
+            Shortcut = System.Windows.Input.Key.O;
             Name = "Oval";
         }
 

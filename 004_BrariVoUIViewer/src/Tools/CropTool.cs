@@ -13,7 +13,7 @@ namespace BrariVo.UI.Viewer.Tools
         public CropTool() : 
             base(ToolKey.Crop)
         {
-            Shortcut = Key.C;
+            Shortcut = System.Windows.Input.Key.C;
             Name = "Crop";
         }
 

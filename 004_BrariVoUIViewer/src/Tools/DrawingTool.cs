@@ -5,7 +5,6 @@ using System.Windows.Input;
 using BrariVo.UI.Viewer.Shapes;
 using GalaSoft.MvvmLight;
 using Unity;
-using Unity.Attributes;
 using System;
 using BrariVo.UI.Viewer.Utilities;
 using BrariVo.UI.Viewer.Styles;

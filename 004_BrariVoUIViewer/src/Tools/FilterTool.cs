@@ -14,7 +14,7 @@ namespace BrariVo.UI.Viewer.Tools
     {
         public FilterTool() : base(ToolKey.Filter)
         {
-            Shortcut = Key.B;
+            Shortcut = System.Windows.Input.Key.B;
             Name = "Pixelate";
             // Replaces the icon set that the base constructor built from the Filter key.
             StyleInfo = new ToolStyleInfo("blur");

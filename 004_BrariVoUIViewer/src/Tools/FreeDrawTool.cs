@@ -12,7 +12,7 @@ namespace BrariVo.UI.Viewer.Tools
         public FreeDrawTool() : 
             base(ToolKey.Brush)
         {
-            Shortcut = Key.P;
+            Shortcut = System.Windows.Input.Key.P;
             Name = "Pen";
         }
 

@@ -15,7 +15,7 @@ namespace BrariVo.UI.Viewer.Tools
         public RectangleTool() : 
             base(ToolKey.Rectangle)
         {
-            Shortcut = Key.R;
+            Shortcut = System.Windows.Input.Key.R;
             Name = "Rectangle";
         }
 

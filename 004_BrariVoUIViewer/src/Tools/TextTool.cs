@@ -12,7 +12,7 @@ namespace BrariVo.UI.Viewer.Tools
         public TextTool() : 
             base(ToolKey.Text)
         {
-            Shortcut = Key.T;
+            Shortcut = System.Windows.Input.Key.T;
             Name = "Text";
         }
 

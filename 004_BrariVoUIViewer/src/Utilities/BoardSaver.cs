@@ -46,6 +46,7 @@ namespace BrariVo.UI.Viewer.Utilities
             Canvas.SetTop(context.MainImage, containerPosition.Y);
 
             // Zoom is reset to 1 so the container is measured at natural size.
+            var scale = context.Scale.Current;
             context.Scale.Current = 1;
 
             // Layout is forced now so GetSize reads the bounds of this arrangement instead of the
@@ -66,6 +67,7 @@ namespace BrariVo.UI.Viewer.Utilities
             parent.Children.Insert(0, context.MainImage);
 
             context.Container.LayoutTransform = layout;
+            context.Scale.Current = scale;
 
             if (resizeForThumbnail)
             {
@@ -221,7 +223,7 @@ namespace BrariVo.UI.Viewer.Utilities
                                                                                0,
                                                                                0,
                                                                                size.Width / (96d / bitmap.DpiX),
-                                                                               size.Height / (96d / bitmap.DpiX)));
+                                                                               size.Height / (96d / bitmap.DpiY)));
         }
 
         public SD.Image BitmapFromSource(BitmapSource bitmapsource)

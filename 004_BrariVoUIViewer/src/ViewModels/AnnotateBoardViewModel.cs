@@ -13,9 +13,7 @@ using BrariVo.UI.Viewer.Tools;
 using GalaSoft.MvvmLight.Command;
 
 using Unity;
-using Unity.Attributes;
 
-using GetSetValnomex;
 using System.Windows;
 using System.Threading.Tasks;
 
@@ -184,10 +182,10 @@ namespace BrariVo.UI.Viewer.ViewModels {
         }
 
         public void ZoomOut() {
-            Scale.Current--;
+            Scale.Current -= 0.25;
         }
         public void ZoomIn() {
-            Scale.Current++;
+            Scale.Current += 0.25;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 
 using Unity;
-using Unity.Attributes;
 
 namespace BrariVo.UI.Viewer.ViewModels {
     public class BaseViewModel : ViewModelBase{

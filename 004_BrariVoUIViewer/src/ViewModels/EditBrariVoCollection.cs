@@ -123,6 +123,8 @@ namespace BrariVo.UI.Viewer.ViewModels
 
         public bool JustAdded { get; set; }
 
+        public bool IsPublic { get; set; }
+
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -36,7 +36,6 @@ using BrariVo.UI.Viewer.Views;
 using GalaSoft.MvvmLight.CommandWpf;
 using ZalbeVo;
 using Unity;
-using Unity.Attributes;
 
 namespace BrariVo.UI.Viewer.ViewModels
 {
@@ -1678,7 +1677,7 @@ namespace BrariVo.UI.Viewer.ViewModels
                             // reported through ErrorOnCollections.
                             var canEdit = col.current_user_permission.Equals("edit");
 
-                            var collection = new EditBrariVoCollection(col.id, col.name, itemIncluded, canEdit);
+                            var collection = new EditBrariVoCollection(col.id, col.name, itemIncluded, canEdit) { IsPublic = col.is_public == true };
                             this.ItemCollections.Add(collection);
                         }
                     }
@@ -1808,7 +1807,7 @@ namespace BrariVo.UI.Viewer.ViewModels
                 {
                     try
                     {
-                        await this._collectionsService.UpdateCollection(item.Id, item.CollectionName);
+                        await this._collectionsService.UpdateCollection(item.Id, item.CollectionName, item.IsPublic);
                         results.Add(true);
                     }
                     catch (Exception ex)
@@ -1850,7 +1849,7 @@ namespace BrariVo.UI.Viewer.ViewModels
 
                     try
                     {
-                        newCollection = await this._collectionsService.CreateCollection(item.CollectionName);
+                        newCollection = await this._collectionsService.CreateCollection(item.CollectionName, item.IsPublic);
                         results.Add(true);
                         success = true;
                     }
@@ -2100,7 +2099,7 @@ namespace BrariVo.UI.Viewer.ViewModels
                 embedOption = "iframe";
             else embedOption = "html";
 
-            _tracking.EmbedCodeCopied(Common.UserInterface.Tracking.CampaignMedium.Window, EmbedHideTitle, EmbedHideBranding, embedOption);
+            _tracking.EmbedCodeCopied(BrariVo.Common.UserInterface.Tracking.CampaignMedium.Window, EmbedHideTitle, EmbedHideBranding, embedOption);
             _notify.ShowMessage("Embed Code ", "The HTML code to embed the drop in your website is ready! :)", null, false);
         }
 

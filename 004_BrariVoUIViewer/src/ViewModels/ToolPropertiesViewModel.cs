@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
 using BrariVo.UI.Viewer.Styles;
-using Unity.Attributes;
+using Unity;
 
 namespace BrariVo.UI.Viewer.ViewModels
 {

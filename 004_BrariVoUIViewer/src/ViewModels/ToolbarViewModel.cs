@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using Unity;
-using Unity.Attributes;
 
 namespace BrariVo.UI.Viewer.ViewModels
 {

@@ -11,7 +11,6 @@ using BrariVo.UI.Viewer.Styles;
 using BrariVo.UI.Viewer.Tools;
 using BrariVo.UI.Viewer.Utilities;
 using Unity;
-using Unity.Attributes;
 
 namespace BrariVo.UI.Viewer.ViewModels
 {

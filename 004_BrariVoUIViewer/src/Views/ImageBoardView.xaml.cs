@@ -11,7 +11,7 @@ using BrariVo.UI.Viewer.Utilities;
 using BrariVo.UI.Viewer.ViewModels;
 using BrariVo.UI.Viewer.Services;
 using Unity;
-using IContainer = BrariVo.UI.Viewer.Utilities.IContainer;
+using BrariVo.UI.Viewer.Shapes;
 
 namespace BrariVo.UI.Viewer.Views
 {
@@ -80,7 +80,6 @@ namespace BrariVo.UI.Viewer.Views
         /// </summary>
         public void ApplyScale(double newScale)
         {
-            var st = (ScaleTransform)ShapeContainer.LayoutTransform;
             var scale = new ScaleTransform();
             ShapeContainer.LayoutTransform = scale;
             scale.ScaleY = scale.ScaleX = newScale;

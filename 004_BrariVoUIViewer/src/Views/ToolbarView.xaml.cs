@@ -1,7 +1,6 @@
 namespace BrariVo.UI.Viewer.Views
 {
   using BrariVo.UI.ViewModels;
-  using BrariVo.UI.Viewer.Extensions;
   using BrariVo.UI.Viewer.Properties;
   using BrariVo.UI.Viewer.ViewModels;
   using System.Drawing.Imaging;

@@ -73,6 +73,8 @@ namespace BrariVo.UI.Views
 
         public bool HideOnDeactivated { get; set; }
 
+        public ContextMenu SystrayContextMenu => (ContextMenu)Resources["SystrayContextMenu"];
+
         #endregion
 
         #region Methods

@@ -1,6 +1,5 @@
 using BrariVo.Common.Data.Uploading;
 using BrariVo.Data.Core;
-using BrariVo.Data.Extensions;
 using BrariVo.Data.Model;
 using BrariVo.Data.Exceptions;
 using BrariVo.Data.Uploading;
@@ -12,7 +11,7 @@ using System.Text;
 using System.Globalization;
 using System.Net;
 using System.IO;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 using System.Collections.Specialized;
 using System.Threading;
 using System.Threading.Tasks;

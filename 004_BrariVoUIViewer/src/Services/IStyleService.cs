@@ -1,0 +1,10 @@
+namespace BrariVo.UI.Viewer.Services
+{
+    public interface IStyleService
+    {
+        /// <summary>
+        /// Called once before styles are used.
+        /// </summary>
+        void Initialize();
+    }
+}

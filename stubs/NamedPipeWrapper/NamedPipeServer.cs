@@ -1,0 +1,81 @@
+// Stand-in for NamedPipeWrapper's NamedPipeServer<T>: listens on a named pipe, accepts any number of
+// clients and raises ClientMessage for every message one of them sends.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
+using System.Threading;
+
+namespace NamedPipeWrapper
+{
+    public class NamedPipeServer<T> where T : class
+    {
+        private readonly string _pipeName;
+        private readonly List<NamedPipeConnection<T, T>> _connections = new List<NamedPipeConnection<T, T>>();
+        private NamedPipeServerStream _listening;
+        private volatile bool _running;
+
+        public event ConnectionMessageEventHandler<T, T> ClientMessage;
+
+        public NamedPipeServer(string pipeName)
+        {
+            _pipeName = pipeName;
+        }
+
+        public void Start()
+        {
+            _running = true;
+            new Thread(ListenLoop) { IsBackground = true, Name = "NamedPipeServer " + _pipeName }.Start();
+        }
+
+        private void ListenLoop()
+        {
+            while (_running)
+            {
+                NamedPipeServerStream stream;
+                try
+                {
+                    stream = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+                        PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                    lock (_connections)
+                    {
+                        if (!_running) { stream.Dispose(); return; }
+                        _listening = stream;
+                    }
+                    stream.WaitForConnection();
+                }
+                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
+                {
+                    if (!_running)
+                        return;
+                    Thread.Sleep(100);
+                    continue;
+                }
+                var connection = new NamedPipeConnection<T, T>(stream);
+                connection.ReceiveMessage += (c, m) => ClientMessage?.Invoke(c, m);
+                connection.Disconnected += c => { lock (_connections) _connections.Remove(c); };
+                lock (_connections)
+                {
+                    _listening = null;
+                    _connections.Add(connection);
+                }
+                connection.Open();
+            }
+        }
+
+        /// <summary>Stops listening and closes every client connection.</summary>
+        public void Stop()
+        {
+            NamedPipeConnection<T, T>[] open;
+            lock (_connections)
+            {
+                _running = false;
+                _listening?.Dispose();
+                _listening = null;
+                open = _connections.ToArray();
+            }
+            foreach (var c in open)
+                c.Close();
+        }
+    }
+}
