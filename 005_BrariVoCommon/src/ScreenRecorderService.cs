@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Drawing;
 using BrariVo.Common.Data;
 
@@ -100,7 +100,7 @@ namespace BrariVo.Common
                     double width = area.Width;
                     double height = area.Height;
 
-                    var image = await _screenReader.CopyFromScreenAsync(x, y, width, height);
+                    var image = await _screenReader.CopyFromScreenAsync(x, y, width, height, includeCursor: true);
                     // A null frame is neither saved nor counted, and capture is retried at once
                     // without a delay.
                     if (image != null)

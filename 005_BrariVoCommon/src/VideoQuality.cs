@@ -7,6 +7,8 @@ namespace BrariVo.Common
 	{
 		Gif,
 
-		HD
+		HD,
+		medium = Gif,
+		high = HD
 	}
 }

@@ -24,7 +24,7 @@ namespace BrariVo.UI
         }
 
         /// <summary>
-        /// DragMove requires the left button to be pressed; it throws for other buttons.
+        /// DragMove requires the left button to be pressed, so the XAML hooks this to MouseLeftButtonDown.
         /// </summary>
         private void Border_MouseDown(object sender, MouseButtonEventArgs e)
         {

@@ -12,6 +12,7 @@ namespace NamedPipeWrapper
     {
         private readonly string _pipeName;
         private readonly List<NamedPipeConnection<T, T>> _connections = new List<NamedPipeConnection<T, T>>();
+        private CancellationTokenSource _stop;
         private NamedPipeServerStream _listening;
         private volatile bool _running;
 
@@ -25,28 +26,29 @@ namespace NamedPipeWrapper
         public void Start()
         {
             _running = true;
+            _stop = new CancellationTokenSource();
             new Thread(ListenLoop) { IsBackground = true, Name = "NamedPipeServer " + _pipeName }.Start();
         }
 
         private void ListenLoop()
         {
-            while (_running)
+            var stop = _stop.Token;
+            while (!stop.IsCancellationRequested)
             {
-                NamedPipeServerStream stream;
+                NamedPipeServerStream stream = null;
                 try
                 {
                     stream = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
                         PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                     lock (_connections)
-                    {
-                        if (!_running) { stream.Dispose(); return; }
                         _listening = stream;
-                    }
-                    stream.WaitForConnection();
+                    stop.ThrowIfCancellationRequested();
+                    stream.WaitForConnectionAsync(stop).GetAwaiter().GetResult();
                 }
-                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
+                catch (Exception ex) when (ex is IOException || ex is OperationCanceledException || ex is ObjectDisposedException || ex is InvalidOperationException)
                 {
-                    if (!_running)
+                    stream?.Dispose();
+                    if (stop.IsCancellationRequested)
                         return;
                     Thread.Sleep(100);
                     continue;
@@ -57,6 +59,11 @@ namespace NamedPipeWrapper
                 lock (_connections)
                 {
                     _listening = null;
+                    if (!_running)
+                    {
+                        connection.Close();
+                        return;
+                    }
                     _connections.Add(connection);
                 }
                 connection.Open();
@@ -70,6 +77,7 @@ namespace NamedPipeWrapper
             lock (_connections)
             {
                 _running = false;
+                _stop?.Cancel();
                 _listening?.Dispose();
                 _listening = null;
                 open = _connections.ToArray();

@@ -1,6 +1,7 @@
 // Stand-in for SparkleDotNET's SUUpdater: downloads the appcast feed, picks the newest item and
 // tells the delegate whether it is newer than the running program. The feed address comes from
-// the SUFeedURL environment variable, else the SUFeedURL entry of the program's appSettings.
+// the SUFeedURL environment variable, else the SUFeedURL entry of the program's appSettings, read
+// at each check.
 // No update window is shown and nothing is installed.
 using System;
 using System.Configuration;
@@ -22,25 +23,29 @@ namespace SparkleDotNET
         private double _updateCheckInterval;
         private bool _automaticallyChecksForUpdates;
 
+        private Uri _feedURL;
+
         public SUUpdaterDelegate Delegate { get; set; }
-        public Uri FeedURL { get; set; }
+
+        /// <summary>The appcast address; unless set, read at each check from SUFeedURL (environment, then appSettings).</summary>
+        public Uri FeedURL
+        {
+            get
+            {
+                if (_feedURL != null)
+                    return _feedURL;
+                var feed = System.Environment.GetEnvironmentVariable("SUFeedURL");
+                if (string.IsNullOrEmpty(feed))
+                    feed = ConfigurationManager.AppSettings["SUFeedURL"];
+                return Uri.TryCreate(feed, UriKind.Absolute, out var uri) ? uri : null;
+            }
+            set { _feedURL = value; }
+        }
 
         public static SUUpdater SharedUpdater()
         {
             lock (SharedLock)
-            {
-                if (_shared == null)
-                {
-                    var feed = System.Environment.GetEnvironmentVariable("SUFeedURL");
-                    if (string.IsNullOrEmpty(feed))
-                        feed = ConfigurationManager.AppSettings["SUFeedURL"];
-                    _shared = new SUUpdater
-                    {
-                        FeedURL = Uri.TryCreate(feed, UriKind.Absolute, out var uri) ? uri : null
-                    };
-                }
-                return _shared;
-            }
+                return _shared ?? (_shared = new SUUpdater());
         }
 
         /// <summary>Seconds between automatic checks; 0 stops them.</summary>

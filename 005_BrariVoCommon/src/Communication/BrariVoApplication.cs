@@ -69,7 +69,7 @@ namespace BrariVo.Common.Communication
 
                 if (session.IsSignedIn)
                 {
-                    await _tracking.AppLaunched(session.IsSignedIn);
+                    await _tracking.AppLaunched(session.IsSignedIn, ServiceLocator.Current.GetInstance<IAutostartHelper>().IsEnabled(_versionInfo.InstallationSource));
                 }
 
                 //pin to taskbar only once - first run

@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows;
 using BrariVo.Common.Environment;
 using BrariVo.Data.Exceptions;
-using BrariVo.Data.Storage;
 using BrariVo.Common.Model;
 using BrariVo.Data.Model;
 using Uploadinator;

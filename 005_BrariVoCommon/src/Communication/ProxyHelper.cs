@@ -45,9 +45,9 @@ namespace BrariVo.Common.Communication
             else
             {
                 var scheme = "http://";
-                if (port == 433)
+                if (port == 443)
                     scheme = "https://";
-                uri = $"{scheme}{config.Uri}:{config.Port}";
+                uri = $"{scheme}{config.Uri}:{port}";
             }
             var proxy = new WebProxy(new Uri(uri));
 

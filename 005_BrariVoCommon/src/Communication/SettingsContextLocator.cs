@@ -38,8 +38,9 @@ namespace BrariVo.Common.Communication
 
         public string GetHostname()
         {
-            // A user-level BrariVoHost variable overrides the built-in hosts and the staging flag.
-            var environmentVariable = System.Environment.GetEnvironmentVariable("BrariVoHost", EnvironmentVariableTarget.User);
+            // A BrariVoHost variable (user level, else process level) overrides the built-in hosts
+            // and the staging flag.
+            var environmentVariable = GetHostVariable();
             if (string.IsNullOrWhiteSpace(environmentVariable))
             {
                 if (_settings.UseStagingEnvironment)
@@ -52,8 +53,17 @@ namespace BrariVo.Common.Communication
             return new Uri(environmentVariable).ToString();
         }
 
+        private static string GetHostVariable()
+        {
+            return System.Environment.GetEnvironmentVariable("BrariVoHost", EnvironmentVariableTarget.User)
+                ?? System.Environment.GetEnvironmentVariable("BrariVoHost");
+        }
+
         public string GetJwtExchangeHost()
         {
+            // With BrariVoHost set, the exchange is at "graphql" under that host.
+            if (!string.IsNullOrWhiteSpace(GetHostVariable()))
+                return new Uri(new Uri(GetHostVariable()), "graphql").ToString();
             if (_settings.UseStagingEnvironment)
                 return "http://auth.staging.example/graphql";
             else

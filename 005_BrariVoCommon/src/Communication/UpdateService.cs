@@ -108,7 +108,7 @@ namespace BrariVo.Common.Communication
         /// </summary>
         private async Task FixConfigurationFile()
         {
-            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "com.brarivo.windows.plist");
+            var file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "com.brarivo.windows.plist");
             try
             {
                 if (File.Exists(file))

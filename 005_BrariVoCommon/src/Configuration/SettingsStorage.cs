@@ -87,12 +87,14 @@ namespace BrariVo.Common.Configuration
                     StringBuilder sb = new StringBuilder();
 
                     byte[] buffer = new byte[0x1000];
+                    char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
+                    Decoder decoder = Encoding.UTF8.GetDecoder();
                     int numRead;
-                    // The file is read in 4096-byte chunks and each chunk is decoded as UTF-8 on
-                    // its own.
+                    // The file is read in 4096-byte chunks; the decoder keeps a character split
+                    // across two chunks until the next one completes it.
                     while ((numRead = await sourceStream.ReadAsync(buffer, 0, buffer.Length)) != 0)
                     {
-                        string text = Encoding.UTF8.GetString(buffer, 0, numRead);
+                        string text = new string(chars, 0, decoder.GetChars(buffer, 0, numRead, chars, 0));
                         sb.Append(text);
                     }
 

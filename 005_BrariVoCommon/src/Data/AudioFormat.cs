@@ -6,6 +6,8 @@ namespace BrariVo.Common.Data
 	public enum AudioFormat
 	{
 		aac = 1,
-		mp3 = 2
+		mp3 = 2,
+		AAC = aac,
+		MP3 = mp3
 	}
 }

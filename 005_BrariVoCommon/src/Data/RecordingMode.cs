@@ -16,6 +16,8 @@ namespace BrariVo.Common.Data
 
 		Screenshot = 1 << 3,
 
-		Video = VideoHd | VideoGif
+		Video = VideoHd | VideoGif,
+		Gif = VideoGif,
+		FullScreen = 1 << 4
 	}
 }

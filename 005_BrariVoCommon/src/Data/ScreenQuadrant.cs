@@ -23,6 +23,14 @@ namespace BrariVo.Common.Data
 		/// <summary>
 		/// Lower right corner of the screen
 		/// </summary>
-		LowerRight = 3
+		LowerRight = 3,
+		TopLeft = UpperLeft,
+		TopRight = UpperRight,
+		BottomLeft = LowerLeft,
+		BottomRight = LowerRight,
+		Top1 = UpperLeft,
+		Top2 = UpperRight,
+		Bottom1 = LowerLeft,
+		Bottom2 = LowerRight
 	}
 }

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Windows;
 using BrariVo.Common.Configuration;
-using ZalbeVo.CloudEvents;
+using Exception = System.Exception;
 using BrariVo.Common.UserInterface;
 using Rollbar;
 using Rollbar.DTOs;
@@ -155,26 +155,26 @@ namespace BrariVo.Common.Environment
 							
 							// Transform runs for each payload; GetIP may make a network call the
 							// first time.
-							RollbarConfig config = new RollbarConfig(_constants.RollbarAppId)
-							{
-								Transform = delegate (Payload Payload)
+							RollbarLoggerConfig config = new RollbarLoggerConfig(_constants.RollbarAppId, null);
+							((RollbarPayloadManipulationOptions)config.RollbarPayloadManipulationOptions).Transform = delegate (Payload Payload)
 								{
 									Payload.Data.CodeVersion = _versionInfo.GetInternal().ToString();
 									Payload.Data.Request = new Request
 									{
 										UserIp = this.GetIP()
 									};
-								}
-							};
+								};
 							// Only WinStore and Direct installs report as Production; any other
 							// source reports as Staging.
-							config.Environment = _versionInfo.InstallationSource.Equals("WinStore") || _versionInfo.InstallationSource.Equals("Direct") ? "Production" : "Staging";
+							((RollbarDestinationOptions)config.RollbarDestinationOptions).Environment = _versionInfo.InstallationSource.Equals("WinStore") || _versionInfo.InstallationSource.Equals("Direct") ? "Production" : "Staging";
 							if (serviceSession != null && serviceSession.IsSignedIn)
 							{
-								config.Person = new Person { Id = serviceSession.Session.Account.ID.ToString(), UserName = System.Environment.MachineName, Email = string.IsNullOrEmpty(serviceSession.Session.Account.Email) ? string.Empty : serviceSession.Session.Account.Email };
+								config.RollbarPayloadAdditionOptions.Person = new Person { Id = serviceSession.Session.Account.ID.ToString(), UserName = System.Environment.MachineName, Email = string.IsNullOrEmpty(serviceSession.Session.Account.Email) ? string.Empty : serviceSession.Session.Account.Email };
 							}
 							// The shared Rollbar instance is reconfigured on every report, so the
 							// latest session and person details apply.
+							if (!RollbarInfrastructure.Instance.IsInitialized)
+								RollbarInfrastructure.Instance.Init(new RollbarInfrastructureConfig(_constants.RollbarAppId, config.RollbarDestinationOptions.Environment));
 							RollbarLocator.RollbarInstance.Configure(config);
 							var customParams = RollbarAssistant.CaptureState(ex, "Exception");
 							foreach (var item in environments)

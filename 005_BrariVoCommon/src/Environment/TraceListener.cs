@@ -143,7 +143,7 @@ namespace BrariVo.Common.Environment
 
 	public class CustomTraceListener : TraceListener
 	{
-		private Logger log = new Logger("out");
+		private Logger log = LogManager.GetLogger("out");
 
 		public override void Write(string message)
 		{
@@ -163,12 +163,12 @@ namespace BrariVo.Common.Environment
 		public void Start(string path)
 		{
 			var logFile = new FileInfo(path);
-			Logger.Start(logFile);
+			SimpleConfigurator.ConfigureForTargetLogging(new FileTarget("out") { FileName = logFile.FullName });
 		}
 
 		public void Stop()
 		{
-			Logger.ShutDown();
+			LogManager.Shutdown();
 		}
 	}
 

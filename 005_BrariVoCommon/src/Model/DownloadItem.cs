@@ -235,7 +235,7 @@ namespace BrariVo.Common.Model
                     }
                 }
 
-                State = (error != null) ? DownloadState.Failed : DownloadState.Canceled;
+                State = (error != null) ? DownloadState.Failed : DownloadState.Downloaded;
             }
         }
 

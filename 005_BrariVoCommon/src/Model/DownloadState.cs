@@ -12,6 +12,9 @@ namespace BrariVo.Common.Model
         Downloading = 1,
         Canceled = 2,
         Error = 3,
-        Downloaded = 4
+        Downloaded = 4,
+        Unknown = Waiting,
+        InProgress = Downloading,
+        Failed = Error
     }
 }

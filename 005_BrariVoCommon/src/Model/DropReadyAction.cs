@@ -11,6 +11,12 @@ namespace BrariVo.Common.Model
         CopyLink = 2,
         CopyDirectLink = 4,
         CopyDownloadLink = 8,
-        CopyContent = 16
+        CopyContent = 16,
+        CopyShareLink = CopyLink,
+        WebPage = CopyLink,
+        DirectLink = CopyDirectLink,
+        DownloadLink = CopyDownloadLink,
+        Content = CopyContent,
+        CopyToClipboard = CopyContent
     }
 }

@@ -9,6 +9,14 @@ namespace BrariVo.Common.Model
         Hours = 2,
         Days = 4,
         Weeks = 8,
-        Months = 22
+        Months = 22,
+        Hour = Hours,
+        Hourly = Hours,
+        Day = Days,
+        Daily = Days,
+        Week = Weeks,
+        Weekly = Weeks,
+        Month = Months,
+        Monthly = Months
     }
 }

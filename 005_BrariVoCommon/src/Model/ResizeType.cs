@@ -8,6 +8,9 @@ namespace BrariVo.Common.Model
         Original = 0,
         High = 2,
         Medium = 4,
-        Low = 8
+        Low = 8,
+        None = Original,
+        Large = High,
+        Small = Low
     }
 }

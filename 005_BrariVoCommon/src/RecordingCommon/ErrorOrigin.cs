@@ -9,6 +9,11 @@ namespace BrariVo.Common.RecordingCommon
         Pausing,
         Finishing,
         Cancelling,
-        InnerRecording
+        InnerRecording,
+        Start = Starting,
+        Pause = Pausing,
+        Finish = Finishing,
+        Cancel = Cancelling,
+        PipMode
     }
 }

@@ -1,14 +1,8 @@
 using BrariVo.Common.Data;
 using System;
 using System.Collections.Generic;
-using CSCore.CoreAudioAPI;
 using System.Linq.Expressions;
-using BrariVo.Common.V2;
-using CSCore.SoundIn;
-using CSCore.Streams;
-using CSCore;
 using NLog;
-using CSCore.Codecs.WAV;
 
 namespace BrariVo.Common.RecordingV2
 {

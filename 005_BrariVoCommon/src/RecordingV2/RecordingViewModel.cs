@@ -127,7 +127,7 @@ namespace BrariVo.Common.RecordingV2
 			_timer.Elapsed += TimerOnElapsed;
 
 			if (string.IsNullOrWhiteSpace(OutputPath))
-				OutputPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "BrariVo\\");
+				OutputPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "BrariVo\\");
 
 			if (!Directory.Exists(OutputPath))
 				Directory.CreateDirectory(OutputPath);

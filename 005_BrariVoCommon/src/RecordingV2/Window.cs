@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using BrariVo.Common.RecordingV3;
 
 namespace BrariVo.Common.RecordingV2
 {

@@ -1,10 +1,8 @@
 using BrariVo.Common.Communication;
 using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
-using BrariVo.Common.Properties;
 using BrariVo.Data.Exceptions;
 using BrariVo.Data.Services;
-using BrariVo.Data.Util;
 using ZalbeVo;
 using CommonServiceLocator;
 using System;

@@ -24,6 +24,12 @@ namespace BrariVo.Common.ViewModel
         /// <summary>
         /// An alternative  to the normal button style
         /// </summary>
-        Alternate
+        Alternate,
+        Cancel = Default,
+        Save = Primary,
+        PrimaryAction = Primary,
+        Premium = Special,
+        Highlighted = Special,
+        Secondary = Alternate
     }
 }

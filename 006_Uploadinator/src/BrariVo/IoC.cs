@@ -5,6 +5,7 @@ using BrariVo.Common.Data;
 using BrariVo.Common.App;
 using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
+using BrariVo.Common.UserInterface.Tracking;
 using BrariVo.Data.Core;
 using BrariVo.Data.Services;
 using BrariVo.UI.ViewModels;
@@ -306,7 +307,7 @@ namespace BrariVo
         /// </summary>
         public IUnityContainer CreateChildContainer()
         {
-            return ioc.CreateChildContainer();
+            return ((IUnityContainer)ioc).CreateChildContainer();
         }
 
         #region IDisposable Support

@@ -262,7 +262,7 @@ namespace BrariVo.UI.AppLogic
         /// </summary>
         public List<DropItemInProgress> GetItemsInProgress()
         {
-            var eventArgs = new EventArgs<List<DropItemInProgress>>();
+            var eventArgs = new EventArgs<List<DropItemInProgress>>(null);
 
             if (UploadInProgressRequested != null)
             {

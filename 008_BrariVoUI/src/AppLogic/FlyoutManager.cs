@@ -434,6 +434,11 @@ namespace BrariVo.UI.AppLogic
 
         public void ShowContextMenu()
         {
+            // The tray menu runs the global menu commands, made once the window manager exists,
+            // with the hotkeys current at this moment.
+            var commands = ServiceLocator.Current.GetInstance<BrariVo.UI.ViewModels.GlobalContextMenuCommands>();
+            commands.RefreshCommandGestures();
+            this._main.SystrayContextMenu.DataContext = commands;
             if (!this._main.SystrayContextMenu.IsOpen)
             {
                 this._main.SystrayContextMenu.IsOpen = true;

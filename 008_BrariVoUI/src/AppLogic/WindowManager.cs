@@ -1137,6 +1137,13 @@ namespace BrariVo.UI.AppLogic
                 {
                     HideFlyout();
                     var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<DelayedScreenshotViewModel>();
+                    // After the countdown the area selection opens as for a plain screenshot.
+                    vm.Elapsed += (s, e) =>
+                    {
+                        EnableOverlay();
+                        Screenshot();
+                    };
+                    vm.Start();
                 }
                 catch
                 {
@@ -1223,7 +1230,7 @@ namespace BrariVo.UI.AppLogic
                             Annotate(image);
                     }
                     else if (!_settings.IsPrintScreenTemporarilyDisabled)
-                        await _dropCreator.Value.UploadImage(image, UploadSource.PrintScreen);
+                        await _dropCreator.Value.UploadImage(image, BrariVo.Data.Model.UploadSource.PrintScreen);
                 }
             }
             catch (Exception ex)
@@ -1597,7 +1604,7 @@ namespace BrariVo.UI.AppLogic
                 // Logging stays stopped from here until Start below.
                 listener.Stop(false);     // Stop all listeners
 
-                var item = await _dropCreator.Value.UploadFiles(GetLogFiles(), UploadSource.Flyout);
+                var item = await _dropCreator.Value.UploadFiles(GetLogFiles(), BrariVo.Data.Model.UploadSource.Flyout);
                 // ShareDrop opens a modal dialog, so Start runs only after the user closes it. Any
                 // exception before that skips Start and is swallowed by the empty catch.
                 ShareDrop(item);
@@ -1737,9 +1744,9 @@ namespace BrariVo.UI.AppLogic
                     {
                         // One file goes through UploadFile and several through UploadFiles.
                         if (ofd.FileNames.Length == 1)
-                            await _dropCreator.Value.UploadFile(ofd.FileNames[0], uploadSource: UploadSource.Flyout);
+                            await _dropCreator.Value.UploadFile(ofd.FileNames[0], null, uploadSource: BrariVo.Data.Model.UploadSource.Flyout);
                         else
-                            await _dropCreator.Value.UploadFiles(ofd.FileNames, uploadSource: UploadSource.Flyout);
+                            await _dropCreator.Value.UploadFiles(ofd.FileNames, uploadSource: BrariVo.Data.Model.UploadSource.Flyout);
                     }
                 }
             }

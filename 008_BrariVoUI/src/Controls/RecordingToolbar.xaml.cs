@@ -2,7 +2,6 @@ using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
 using BrariVo.Common.Model;
 using BrariVo.Common.UserInterface.Tracking;
-using BrariVo.Common.Utils;
 using BrariVo.UI.Localization;
 using BrariVo.UI.ViewModels;
 using System;

@@ -167,11 +167,11 @@ namespace BrariVo.UI.Pusher
             catch (AggregateException ex)
             {
                 ex.Flatten();
-                _logger.Error(prefix: "[PUSHER2] Error on Connect() - ", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: "[PUSHER2] Error on Connect() - ", ex: ex, log: false);
             }
             catch (Exception ex)
             {
-                _logger.Error(prefix: $"[PUSHER2] Error on Connect() {pusher?.Connection?.State}", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: $"[PUSHER2] Error on Connect() {pusher?.Connection?.State}", ex: ex, log: false);
             }
 
             await Task.Delay(5000);
@@ -180,7 +180,7 @@ namespace BrariVo.UI.Pusher
 
         private async void Pusher_Error(object sender, Exception error)
         {
-            _logger.Error(prefix: "[PUSHER2] Initialization Error ", ex: error, setTelemetryFailed: false);
+            _logger.Error(message: "[PUSHER2] Initialization Error ", ex: error, log: false);
         }
 
         private void Pusher_ConnectionStateChanged(object sender, WebSocketState state)
@@ -223,7 +223,7 @@ namespace BrariVo.UI.Pusher
                     // Convert.ToString turns null data into an empty string.
                     var serializedData = Convert.ToString(value: data);
 
-                    EventReceived?.Invoke(sender: this, e: new Common.Environment.IncomingEvent()
+                    EventReceived?.Invoke(sender: this, e: new BrariVo.Common.Environment.IncomingEvent()
                     {
                         Channel = itemsChannelName,
                         EventName = name,
@@ -242,7 +242,7 @@ namespace BrariVo.UI.Pusher
                 {
                     var serializedData = Convert.ToString(value: data);
 
-                    EventReceived?.Invoke(sender: this, e: new Common.Environment.IncomingEvent()
+                    EventReceived?.Invoke(sender: this, e: new BrariVo.Common.Environment.IncomingEvent()
                     {
                         Channel = userChannelName,
                         EventName = name,
@@ -258,7 +258,7 @@ namespace BrariVo.UI.Pusher
             }
             catch (Exception ex)
             {
-                _logger.Error(prefix: "[PUSHER2] Error Channel Subscribing", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: "[PUSHER2] Error Channel Subscribing", ex: ex, log: false);
             }
         }
 
@@ -299,11 +299,11 @@ namespace BrariVo.UI.Pusher
             catch (AggregateException ex)
             {
                 ex.Flatten();
-                _logger.Error(prefix: "[PUSHER2] Error on Disconnect()", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: "[PUSHER2] Error on Disconnect()", ex: ex, log: false);
             }
             catch (Exception ex)
             {
-                _logger.Error(prefix: "[PUSHER2] Error on Disconnect()", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: "[PUSHER2] Error on Disconnect()", ex: ex, log: false);
             }
         }
 

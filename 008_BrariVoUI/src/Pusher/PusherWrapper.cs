@@ -4,7 +4,7 @@ using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
 using BrariVo.Data.Services;
 using ZalbeVo;
-using ZalbeVo.BrariVoPusherDetails;
+using static ZalbeVo.BrariVoPusherDetails;
 using CommonServiceLocator;
 using System;
 using System.Threading.Tasks;
@@ -148,7 +148,7 @@ namespace BrariVo.UI.Pusher
             {
                 initError = true;
                 IsConnected = false;
-                _logger.Error(prefix: "[PUSHER1] Error in Connect() ", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: "[PUSHER1] Error in Connect() ", ex: ex, log: false);
             }
             // On failure the wrapper disconnects, waits 5 s and returns false.
             if (initError)
@@ -165,7 +165,7 @@ namespace BrariVo.UI.Pusher
 
         private void UserChannel_EventEmitted(object sender, global::Pusher.IIncomingEvent e)
         {
-            var evnt = new Common.Environment.IncomingEvent()
+            var evnt = new BrariVo.Common.Environment.IncomingEvent()
             {
                 Data = e.Data,
                 Channel = e.Channel,
@@ -180,7 +180,7 @@ namespace BrariVo.UI.Pusher
 
         private void ItemsChannel_EventEmitted(object sender, global::Pusher.IIncomingEvent e)
         {
-            var evnt = new Common.Environment.IncomingEvent()
+            var evnt = new BrariVo.Common.Environment.IncomingEvent()
             {
                 Data = e.Data,
                 Channel = e.Channel,
@@ -226,7 +226,7 @@ namespace BrariVo.UI.Pusher
             }
             catch (Exception ex)
             {
-                _logger.Error(prefix: "[PUSHER1] Error in Disconnect() ", ex: ex, setTelemetryFailed: false);
+                _logger.Error(message: "[PUSHER1] Error in Disconnect() ", ex: ex, log: false);
             }
         }
 

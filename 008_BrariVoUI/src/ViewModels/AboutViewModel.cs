@@ -13,11 +13,9 @@ using CommonServiceLocator;
 
 using System.Windows;
 using BrariVo.Common;
-using BrariVo.Common.Repository;
 using BrariVo.Data.Services;
 using Microsoft.WindowsAPICodePack.Dialogs;
 
-using ZalbeVo.Helpers;
 using CefSharp;
 
 namespace BrariVo.UI.ViewModels

@@ -1,10 +1,8 @@
 using BrariVo.Common.Configuration;
 using BrariVo.Common.Data;
 using BrariVo.Common.Environment;
-using BrariVo.Common.Extensions;
 using BrariVo.Common.Model;
 using BrariVo.Common.ViewModel;
-using BrariVo.UI.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -18,6 +18,7 @@ using BrariVo.Common.UserInterface.Tracking;
 using BrariVo.Data.Exceptions;
 using BrariVo.Data.Services;
 using ZalbeVo;
+using BrariVo.Common.Utility;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Win32;

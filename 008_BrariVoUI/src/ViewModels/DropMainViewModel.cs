@@ -486,6 +486,11 @@ namespace BrariVo.UI.ViewModels
         }
 
         /// <summary>
+        /// The drop list's search bar, shown above the list.
+        /// </summary>
+        public DropSearchBarViewModel SearchBar { get; } = ServiceLocator.Current.GetInstance<DropSearchBarViewModel>();
+
+        /// <summary>
         /// The <see cref="Commands" /> property's name.
         /// </summary>
         private const string Commands_Property = "Commands";
@@ -710,7 +715,7 @@ namespace BrariVo.UI.ViewModels
                         // type throws InvalidCastException, which lands in the generic catch.
                         Image image = (Image)e.Data.GetData(DataFormats.Bitmap);
 
-                        await dropCreator.UploadImage(image, UploadSource.ClipboardEntry);
+                        await dropCreator.UploadImage(image, BrariVo.Data.Model.UploadSource.ClipboardEntry);
                     }
                     catch (BrariVoInvalidDataException ex)
                     {
@@ -766,7 +771,7 @@ namespace BrariVo.UI.ViewModels
                         }
                         else if (IsValidUrl(text))
                         {
-                            await ServiceLocator.Current.GetInstance<IBookmarkService>().AddBookmark(uri: text, description: null);
+                            await ServiceLocator.Current.GetInstance<IBookmarkService>().AddBookmark(url: text, name: null);
                         }
                         else
                         {
@@ -823,7 +828,7 @@ namespace BrariVo.UI.ViewModels
                             // same path as dropping several items.
                             if (Directory.Exists(paths[0]))
                             {    
-                                await dropCreator.UploadFiles(paths, UploadSource.DraggedFile);
+                                await dropCreator.UploadFiles(paths, BrariVo.Data.Model.UploadSource.DraggedFile);
                             }
                             else
                             {
@@ -836,12 +841,12 @@ namespace BrariVo.UI.ViewModels
                                     return;
                                 }
 
-                                await dropCreator.UploadFile(paths[0], null, UploadSource.DraggedFile, isDragged : true);
+                                await dropCreator.UploadFile(paths[0], null, BrariVo.Data.Model.UploadSource.DraggedFile, copytoTempCache: true);
                             }
                         }
                         else if (paths.Length > 1)
                         {
-                            await dropCreator.UploadFiles(paths, UploadSource.DraggedFile);
+                            await dropCreator.UploadFiles(paths, BrariVo.Data.Model.UploadSource.DraggedFile);
                         }
                     }
                     catch (BrariVoInvalidDataException ex)

@@ -10,7 +10,6 @@ namespace BrariVo.UI.ViewModels
     using BrariVo.Common.Model;
     using BrariVo.Common.Services;
     using BrariVo.Common.UserInterface;
-    using BrariVo.Common.UserInterface.Services;
     using BrariVo.Common.UserInterface.Tracking;
     using BrariVo.Common.ViewModel;
     using BrariVo.Data.Exceptions;

@@ -1,7 +1,6 @@
 using BrariVo.Common;
 using BrariVo.Common.Environment;
 using BrariVo.Common.Model;
-using BrariVo.Common.Model.Tracking;
 using BrariVo.Common.UserInterface.Tracking;
 using BrariVo.Common.ViewModel;
 using System;

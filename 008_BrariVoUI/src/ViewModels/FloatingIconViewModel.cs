@@ -99,11 +99,11 @@ namespace BrariVo.UI.ViewModels
                     {
                         if (item.Length == 1)
                         {
-                            _dropCreator.UploadFile(item[0]);
+                            _dropCreator.UploadFile(item[0], null, Data.Model.UploadSource.DragDrop);
                         }
                         else
                         {
-                            _dropCreator.UploadFiles(item);
+                            _dropCreator.UploadFiles(item, Data.Model.UploadSource.DragDrop);
                         }
                     }
                 }

@@ -3,8 +3,6 @@ using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
 using BrariVo.Data.Services;
-using BrariVo.UI.Messages;
-using BrariVo.Data.Validations;
 using ZalbeVo;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -52,6 +50,13 @@ namespace BrariVo.UI.ViewModels
         }
 
         #endregion Properties
+
+        public override void CreateCommands()
+        {
+            base.CreateCommands();
+            ResetPasswordCommand = new RelayCommand(DoResetPasswordCommand);
+            MoveBackCommand = new RelayCommand(DoMoveBackCommand);
+        }
 
         #region Move back
 

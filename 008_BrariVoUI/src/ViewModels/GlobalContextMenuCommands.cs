@@ -5,7 +5,6 @@ using BrariVo.Common.UserInterface;
 using BrariVo.Common.UserInterface.Tracking;
 using BrariVo.Common.ViewModel;
 using BrariVo.UI.Controls;
-using BrariVo.UI.OptionPages;
 using BrariVo.UI.Properties;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -810,8 +809,8 @@ namespace BrariVo.UI.ViewModels
 
         private void DoLaunchOnboardingCommand()
         {
-            // Passing false launches onboarding with the optional slides included.
-            _windowManager.LaunchOnboarding(isWithoutOptionalSlides: false);
+            // A launch from the menu is not automatic, so it is tracked as from the flyout.
+            _windowManager.LaunchOnboarding(automaticLaunch: false);
         }
 
         private void DoViewPlans()

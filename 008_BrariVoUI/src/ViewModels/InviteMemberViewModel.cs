@@ -4,7 +4,6 @@ using BrariVo.Common.UserInterface;
 using BrariVo.Common.ViewModel;
 using BrariVo.Data.Exceptions;
 using BrariVo.Data.Services;
-using BrariVo.UI.Windows;
 using ZalbeVo;
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
@@ -116,9 +115,9 @@ namespace BrariVo.UI.ViewModels
             get { return _MemberEmail; }
             set
             {
-                // Uses SetValue with setProperty: true rather than Set, which appears to tie the
-                // email to the validation error tracking below.
-                SetValue(MemberEmail_Property, ref _MemberEmail, value, setProperty: true);
+                // Uses SetValue with validate: true rather than Set, so each change re-runs the
+                // email checks below.
+                SetValue(MemberEmail_Property, ref _MemberEmail, value, validate: true);
             }
         }
 

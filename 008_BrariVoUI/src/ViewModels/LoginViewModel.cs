@@ -190,6 +190,17 @@ namespace BrariVo.UI.ViewModels
 
 		#region Commands
 
+		public override void CreateCommands()
+		{
+			base.CreateCommands();
+			LoginCommand = new RelayCommand(DoLoginCommand);
+			LoginGoogleCommand = new RelayCommand(DoLoginGoogleCommand);
+			LoginSSOCommand = new RelayCommand(DoLoginSSOCommand);
+			RegisterCommand = new RelayCommand(DoRegisterCommand);
+			ForgotPasswordCommand = new RelayCommand(DoForgotPasswordCommand);
+			TypePasswordCommand = new RelayCommand<string>(DoTypePasswordCommand);
+		}
+
 		/// <summary>
 		/// Receives the password text from the view through a command parameter.
 		/// </summary>
@@ -219,7 +230,7 @@ namespace BrariVo.UI.ViewModels
 
 				BrariVoSession session = await _sessionManager.BeginSession(UserName, Password);
 
-				await _trackingService.AppSignedIn(session != null);
+				await _trackingService.AppSignedIn(session != null, null, AuthMethod.email);
 
 			}
 			catch (BrariVoConnectionException)
@@ -238,7 +249,7 @@ namespace BrariVo.UI.ViewModels
 
 
 			}
-			catch (BrariVoForbiddenException)
+			catch (BrariVo.Data.Exceptions.BrariVoForbiddenException)
 			{
 				this.ErrorMessage = "Your account is inactive. Please, click the activation link in the email we've sent you after signup.";
 
@@ -308,7 +319,7 @@ namespace BrariVo.UI.ViewModels
 				// in the try block.
 				if (!String.IsNullOrEmpty(this.ErrorMessage))
 				{
-					await _trackingService.AppSignedIn(false, this.ErrorMessage);
+					await _trackingService.AppSignedIn(false, this.ErrorMessage, AuthMethod.email);
 					_notification.Error();
 				}
 

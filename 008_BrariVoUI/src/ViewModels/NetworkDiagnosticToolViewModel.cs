@@ -3,7 +3,6 @@ using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
 using BrariVo.Common.ViewModel;
-using BrariVo.UI.Constants;
 using System;
 using System.Net;
 using System.Net.NetworkInformation;

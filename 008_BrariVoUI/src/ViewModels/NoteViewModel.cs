@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using BrariVo.Common.v2.Model;
 using BrariVo.Common.Communication;
 using BrariVo.Common.Environment;
 using BrariVo.Common.Model;

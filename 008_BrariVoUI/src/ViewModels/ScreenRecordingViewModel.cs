@@ -52,7 +52,7 @@ namespace BrariVo.UI.ViewModels
         private AreaSelectorSwitcher _selector;
         private ITrackingService _tracking;
         private AudioLevelViewModel _audioMonitor;
-        private IRecorder _recorder; //RecordingV3
+        private BrariVo.Common.RecordingCommon.IRecorder _recorder; //RecordingV3
         #endregion
 
         #region miembros publcos
@@ -733,8 +733,8 @@ namespace BrariVo.UI.ViewModels
         private async Task TakeScreenshot()
         {
             var image =
-                await _screen.CopyFromScreenAsync(SelectedArea.X, SelectedArea.Y, SelectedArea.Width, SelectedArea.Height);
-            await _creator.UploadImage(image);
+                await _screen.CopyFromScreenAsync(SelectedArea.X, SelectedArea.Y, SelectedArea.Width, SelectedArea.Height, includeCursor: false);
+            await _creator.UploadImage(image, BrariVo.Data.Model.UploadSource.ScreenShot);
         }
 
         #endregion
@@ -905,7 +905,7 @@ namespace BrariVo.UI.ViewModels
                     {
                         // An upload counts as successful only when the returned item has a
                         // non-zero Id; an exception counts as failure and is only logged.
-                        if ((await _creator.UploadFile(item.Data.Href, _outputFile)).Data.Id != 0)
+                        if ((await _creator.UploadFile(item.Data.Href, _outputFile, null, BrariVo.Data.Model.UploadSource.VideoRecordFile)).Data.Id != 0)
                             success = true;
                     }
                     catch (Exception ex)

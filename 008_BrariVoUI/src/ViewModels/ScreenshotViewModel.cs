@@ -1,12 +1,12 @@
 namespace BrariVo.UI.ViewModels
 {
-    using Common;
-    using Common.Communication;
-    using Common.Data;
-    using Common.Environment;
-    using Common.Model;
-    using Common.UserInterface;
-    using Common.ViewModel;
+    using BrariVo.Common;
+    using BrariVo.Common.Communication;
+    using BrariVo.Common.Data;
+    using BrariVo.Common.Environment;
+    using BrariVo.Common.Model;
+    using BrariVo.Common.UserInterface;
+    using BrariVo.Common.ViewModel;
     using GalaSoft.MvvmLight.CommandWpf;
     using BrariVo.Data.Model;
     using ZalbeVo;

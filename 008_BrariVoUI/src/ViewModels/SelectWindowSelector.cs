@@ -1,6 +1,6 @@
 namespace BrariVo.UI.ViewModels
 {
-    using Common.Environment;
+    using BrariVo.Common.Environment;
     using BrariVo.UI.Views;
     using CommonServiceLocator;
 

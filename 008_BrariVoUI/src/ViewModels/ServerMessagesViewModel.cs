@@ -4,12 +4,12 @@ namespace BrariVo.UI.ViewModels
     using Data.Exceptions;
     using Data.Services;
 
-    using Common;
-    using Common.Communication;
-    using Common.Data;
-    using Common.Environment;
-    using Common.Model;
-    using Common.UserInterface;
+    using BrariVo.Common;
+    using BrariVo.Common.Communication;
+    using BrariVo.Common.Data;
+    using BrariVo.Common.Environment;
+    using BrariVo.Common.Model;
+    using BrariVo.Common.UserInterface;
 
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.CommandWpf;

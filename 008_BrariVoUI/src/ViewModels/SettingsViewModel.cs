@@ -18,7 +18,6 @@ using BrariVo.UI.Model;
 using System.Windows.Forms;
 using BrariVo.Data.Core;
 using BrariVo.UI.Views;
-using BrariVo.UI.Helpers;
 using BrariVo.Common.UserInterface.Tracking;
 
 namespace BrariVo.UI.ViewModels

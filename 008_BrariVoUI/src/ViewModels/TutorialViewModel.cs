@@ -2,7 +2,6 @@ using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
 using BrariVo.Common.UserInterface.Tracking;
-using BrariVo.Common.Validation;
 using BrariVo.UI.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;

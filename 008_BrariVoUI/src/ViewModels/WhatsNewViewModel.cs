@@ -54,11 +54,11 @@ namespace BrariVo.UI.ViewModels
         private void CreateCommands()
         {
             // The same command is both the NextCommand property and the first entry in ButtonList.
-            var nextCommand = new WindowCommand(item: new Action(DoNextCommand)) { Title = "Try it out", Type = ButtonType.Default };
+            var nextCommand = new WindowCommand(execute: new Action(DoNextCommand)) { Title = "Try it out", Type = ButtonType.Default };
 
             NextCommand = nextCommand;
 
-            var cancelCommand = new WindowCommand(item: new Action(DoCancelCommand)) { Title = "No, thanks", Type = ButtonType.Cancel };
+            var cancelCommand = new WindowCommand(execute: new Action(DoCancelCommand)) { Title = "No, thanks", Type = ButtonType.Cancel };
             ButtonList.Add(item: nextCommand);
             ButtonList.Add(item: cancelCommand);
         }
@@ -162,7 +162,7 @@ namespace BrariVo.UI.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.Error(ex: ex, setTelemetryFailed: true);
+                _logger.Error(ex: ex, log: true);
             }
         }
     }

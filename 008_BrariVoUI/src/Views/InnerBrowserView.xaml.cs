@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using CefSharp.Wpf;
 using BrariVo.UI.ViewModels;
 using CefSharp;
-using BrariVo.Common.Popups;
 using BrariVo.Common;
 using System.Windows;
 

@@ -4,10 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using BrariVo.Common.Helpers;
 using BrariVo.Common.UserInterface;
 using BrariVo.Common.Win32;
-using NotifyIcon = Zhwang.SuperNotifyIcon.NotifyIcon;
 
 namespace BrariVo.UI.Views
 {
@@ -73,6 +71,9 @@ namespace BrariVo.UI.Views
 
         public bool HideOnDeactivated { get; set; }
 
+        /// <summary>
+        /// The tray menu is a resource, for which XAML makes no field.
+        /// </summary>
         public ContextMenu SystrayContextMenu => (ContextMenu)Resources["SystrayContextMenu"];
 
         #endregion
@@ -120,13 +121,13 @@ namespace BrariVo.UI.Views
         #endregion
 
         /// <summary>
-        /// Hides the tray flyout when the window loses focus, but only if the context menu's
-        /// DataContext is an IWindowManager.
+        /// Hides the tray flyout when the window loses focus, once the flyout manager has given the
+        /// context menu its DataContext.
         /// </summary>
         private void MainWindow_OnDeactivated(object sender, EventArgs e)
         {
-            if (SystrayContextMenu.DataContext is IWindowManager)
-                ((IWindowManager) SystrayContextMenu.DataContext).HideFlyout();
+            if (SystrayContextMenu.DataContext != null)
+                CommonServiceLocator.ServiceLocator.Current.GetInstance<IWindowManager>().HideFlyout();
         }
     }
 }

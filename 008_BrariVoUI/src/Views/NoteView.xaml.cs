@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using BrariVo.UI.ViewModels;
-using NotifyIcon = Zhwang.SuperNotifyIcon.NotifyIcon;
 
 namespace BrariVo.UI.Views
 {

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using BrariVo.Common.Interfaces;
-using BrariVo.Data.Models;
 using BrariVo.UI.ViewModels;
 
 namespace BrariVo.UI.Views

@@ -6,6 +6,7 @@ namespace BrariVo.Common.UserInterface.Tracking
     public enum AuthMethod
     {
         email,
-        google
+        google,
+        GoogleAccount = google
     }
 }

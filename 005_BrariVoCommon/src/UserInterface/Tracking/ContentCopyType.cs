@@ -8,6 +8,13 @@ namespace BrariVo.Common.UserInterface.Tracking
         link_normal = 0,
         link_direct = 1,
         link_download = 2,
-        content = 3
+        content = 3,
+        PrivateUrl = link_normal,
+        WebPage = link_normal,
+        DirectLink = link_direct,
+        DownloadLink = link_download,
+        Download = link_download,
+        Content = content,
+        Image = content
     }
 }

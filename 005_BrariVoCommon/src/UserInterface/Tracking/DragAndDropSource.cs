@@ -6,6 +6,7 @@ namespace BrariVo.Common.UserInterface.Tracking
     public enum DragAndDropSource
     {
         SystrayIcon,
-        Flyout
+        Flyout,
+        App
     }
 }

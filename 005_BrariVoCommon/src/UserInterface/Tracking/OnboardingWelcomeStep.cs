@@ -13,6 +13,11 @@ namespace BrariVo.Common.UserInterface.Tracking
         drag = 5,
         url = 6,
         url_focuse = 7,
-        get_started = 8
+        get_started = 8,
+        Unknown = -1,
+        Basic = basic,
+        ScreenshotDemo = grab_screenshot,
+        RecordingExperienced = take_screen_recording,
+        DragDemo = drag
     }
 }

@@ -6,6 +6,12 @@ namespace BrariVo.Common.UserInterface.Tracking
         and_shared,
         delayed,
         and_annotated,
-        window
+        window,
+        ScreenshotBasic = normal,
+        ShortcutFromToolbar = normal,
+        ScreenshotShare = and_shared,
+        ScreenshotDelayed = delayed,
+        ScreenshotAnnotate = and_annotated,
+        ScreenshotWindow = window
     }
 }

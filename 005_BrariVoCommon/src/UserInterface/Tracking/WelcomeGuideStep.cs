@@ -13,5 +13,9 @@ namespace BrariVo.Common.UserInterface.Tracking
         forgot_password = 5,
         confirm_account = 6,
         drag_and_drop = 7,
+        Login = signin,
+        Register = create_account,
+        ForgotPassword = forgot_password,
+        ConfirmEmail = confirm_account
     }
 }

@@ -1,0 +1,27 @@
+using BrariVo.Common.ViewModel;
+
+namespace BrariVo.UI.ViewModels
+{
+    public partial class InviteMemberViewModel
+    {
+        /// <summary>
+        /// Invite validates the email and sends the invite only when it has no errors; OnComplete
+        /// keeps the dialog open for the next invite.
+        /// </summary>
+        private void CreateCommands()
+        {
+            InviteCommand = new WindowCommand(async () =>
+            {
+                await Validate();
+                if (!HasErrors)
+                    OnComplete();
+            }, CanExecuteCommand) { Title = "Invite", Type = ButtonType.Primary };
+            CancelCommand = new WindowCommand(OnCancel, CanExecuteCommand) { Title = "Cancel" };
+            ManageMembersCommand = new WindowCommand(DoManageMembersCommand) { Title = "Manage members", Type = ButtonType.Alternate };
+
+            ButtonList.Add(InviteCommand);
+            ButtonList.Add(CancelCommand);
+            ButtonList.Add(ManageMembersCommand);
+        }
+    }
+}
