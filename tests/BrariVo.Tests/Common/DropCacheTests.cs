@@ -8,7 +8,8 @@ using Xunit;
 
 namespace BrariVo.Tests.Common
 {
-    [Collection("DropCache")]
+    // Run apart from the service tests, which also download into the drop cache folder.
+    [Collection("ServiceLocator")]
     public class DropCacheTests : IDisposable
     {
         readonly DropCacheStorageManager _cache = new DropCacheStorageManager();
@@ -28,9 +29,9 @@ namespace BrariVo.Tests.Common
             Assert.Equal(Path.Combine(_cache.DirPath, "42", "Report.pdf"), path);
 
             // A rename keeps the folder, so the cached file can be moved along.
-            var renamed = _cache.CreateDropCachePath(Item(42, "Q3: final?.pdf", "report.pdf"));
+            var renamed = _cache.CreateDropCachePath(Item(42, "Q3/final.pdf", "report.pdf"));
             Assert.Equal(Path.GetDirectoryName(path), Path.GetDirectoryName(renamed));
-            Assert.DoesNotContain(Path.GetFileName(renamed), Path.GetInvalidFileNameChars());
+            Assert.Equal("Q3_final.pdf", Path.GetFileName(renamed));
 
             Assert.NotEqual(Path.GetDirectoryName(path), Path.GetDirectoryName(_cache.CreateThumbnailCachePath(Item(42, "Report", "report.pdf"))));
             // Files for upload go to the temp folder StorageManager is allowed to delete from.
