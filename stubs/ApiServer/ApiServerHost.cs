@@ -50,8 +50,9 @@ namespace ApiServer
             _certPassword = certPassword;
         }
 
+        /// <summary>Beside the assembly's original file (CodeBase: test runners may run a shadow copy).</summary>
         public static string DefaultCertificatePath =>
-            Path.Combine(Path.GetDirectoryName(typeof(ApiServerHost).Assembly.Location), "apiserver.pfx");
+            Path.Combine(Path.GetDirectoryName(new Uri(typeof(ApiServerHost).Assembly.CodeBase).LocalPath), "apiserver.pfx");
 
         /// <summary>The API root ("http://127.0.0.1:port/"); every link the server hands out starts with it.</summary>
         public string BaseUrl { get; private set; }
@@ -69,7 +70,7 @@ namespace ApiServer
             Certificate = new X509Certificate2(_certPath, _certPassword, X509KeyStorageFlags.Exportable);
             _https = new TlsFrontEnd(_tlsPort, Certificate, Handle);
             TlsBaseUrl = $"https://127.0.0.1:{_https.Port}/";
-            _push = new PushServer(_pushPort, PushKey, _secret);
+            _push = new PushServer(_pushPort, PushKey, _secret, Handle);
             PushHost = $"127.0.0.1:{_push.Port}";
         }
 
@@ -354,7 +355,7 @@ namespace ApiServer
             ["plan"] = user.Plan.Code, ["team"] = TeamsOf(user).FirstOrDefault()?.ToJson(user.Id),
             ["socket"] = new JObject
             {
-                ["auth_url"] = BaseUrl + "pusher/auth?token=" + user.Token,
+                ["auth_url"] = PushAuthUrl(user),
                 ["channels"] = new JObject { ["items"] = user.ItemsChannel, ["user"] = user.UserChannel }
             }
         };
@@ -493,12 +494,15 @@ namespace ApiServer
                     ["items"] = new JArray(new JObject
                     {
                         ["href"] = BaseUrl + "drops/stream",
-                        ["data"] = new JArray(D("api_key", PushKey), D("auth_url", BaseUrl + "pusher/auth?token=" + user.Token),
+                        ["data"] = new JArray(D("api_key", PushKey), D("auth_url", PushAuthUrl(user)),
                             D("app_id", PushAppId), D("channel", user.ItemsChannel), D("host", PushHost))
                     })
                 }
             });
         }
+
+        /// <summary>On the push host: Mono's HttpListener refuses a POST without Content-Length (411), which the authorizers send.</summary>
+        private string PushAuthUrl(User user) => "http://" + PushHost + "/pusher/auth?token=" + user.Token;
 
         private ApiResponse ChannelAuth(ApiRequest r, User user)
         {

@@ -22,6 +22,7 @@ namespace ApiServer
         private readonly string _secret;
         private readonly List<Socket> _sockets = new List<Socket>();
         private int _nextSocket;
+        private readonly Func<ApiRequest, ApiResponse> _http;
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
@@ -33,8 +34,10 @@ namespace ApiServer
             public readonly object WriteLock = new object();
         }
 
-        public PushServer(int port, string key, string secret)
+        /// <summary>Requests that are no WebSocket upgrade (the channel auth POST) go to http.</summary>
+        public PushServer(int port, string key, string secret, Func<ApiRequest, ApiResponse> http)
         {
+            _http = http;
             _key = key;
             _secret = secret;
             _listener = new TcpListener(IPAddress.Loopback, port);
@@ -95,7 +98,8 @@ namespace ApiServer
                 var wsKey = req?.Headers["Sec-WebSocket-Key"];
                 if (wsKey == null)
                 {
-                    RawHttp.Write(stream, ApiResponse.Error(400, "websocket upgrade expected"), false);
+                    if (req != null)
+                        RawHttp.Write(stream, _http(req), req.Method == "HEAD");
                     return;
                 }
                 string accept;

@@ -173,7 +173,7 @@ namespace BrariVo
 
             ioc.RegisterType<IGlobalMouseListener, GlobalMouseListener>(new ContainerControlledLifetimeManager());
 
-            ioc.RegisterType<IHotkeyService, HotkeyService>();
+            ioc.RegisterType<IHotkeyService, HotkeyService>(new ContainerControlledLifetimeManager());
 
             ioc.RegisterType<ISystrayIcon, SystrayIconHandler>(new ContainerControlledLifetimeManager());
 

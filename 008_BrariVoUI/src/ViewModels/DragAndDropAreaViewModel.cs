@@ -35,15 +35,5 @@ namespace BrariVo.UI.ViewModels
 		public event EventHandler<EventArgs> Complete;
 
 		public event EventHandler<EventArgs> Cancel;
-
-		public void OnComplete()
-		{
-			Complete?.Invoke(this, EventArgs.Empty);
-		}
-
-		public void OnCancel()
-		{
-			Cancel?.Invoke(this, EventArgs.Empty);
-		}
 	}
 }

@@ -39,6 +39,8 @@ namespace BrariVo.UI.ViewModels
 				FinishExecuted?.Invoke(this, new EventArgs<CampaignMedium>(m is CampaignMedium medium ? medium : CampaignMedium.Toolbar)));
 			CancelCommand = new RelayCommand<object>(m => CancelExecuted?.Invoke(this, EventArgs.Empty));
 			FullScreenCommand = new RelayCommand(() => IsFullScreenChecked = !IsFullScreenChecked);
+			SelectAudioSourceCommand = new RelayCommand<AudioSource>(SelectAudioSource);
+			SelectWebcamSourceCommand = new RelayCommand<ContextMenuItem>(w => WebcamSourceChanged?.Invoke(this, new EventArgs<ContextMenuItem>(w)));
 		}
 
 		#region Events
@@ -64,6 +66,12 @@ namespace BrariVo.UI.ViewModels
 		public ICommand FinishCommand { get; }
 		public ICommand CancelCommand { get; }
 		public ICommand FullScreenCommand { get; }
+
+		/// <summary>
+		/// Run by the items of the audio and webcam source menus, with the source as parameter.
+		/// </summary>
+		public ICommand SelectAudioSourceCommand { get; }
+		public ICommand SelectWebcamSourceCommand { get; }
 
 		#endregion
 
@@ -191,10 +199,13 @@ namespace BrariVo.UI.ViewModels
 			AudioSources = sources ?? new List<AudioSource>();
 			var source = AudioSources.FirstOrDefault(s => s.DeviceName == defaultSource) ?? AudioSources.FirstOrDefault();
 			if (source != null)
-			{
-				DefaultAudioSource = source.DeviceName;
-				AudioSourceChanged?.Invoke(this, new EventArgs<AudioSource>(source));
-			}
+				SelectAudioSource(source);
+		}
+
+		private void SelectAudioSource(AudioSource source)
+		{
+			DefaultAudioSource = source.DeviceName;
+			AudioSourceChanged?.Invoke(this, new EventArgs<AudioSource>(source));
 		}
 
 		/// <summary>

@@ -9,6 +9,7 @@ using BrariVo.Common.Communication;
 using BrariVo.Common.Configuration;
 using BrariVo.Common.Data;
 using BrariVo.Common.Environment;
+using BrariVo.Common.Model;
 using BrariVo.Common.Services;
 using BrariVo.Common.UserInterface;
 using BrariVo.Data.Core;
@@ -62,7 +63,8 @@ namespace BrariVo.Tests.Api
             ioc.RegisterInstance<IVersionInfo>(TestApp.Version);
             ioc.RegisterType<IDropCreator, DropCreator>();
             ioc.RegisterType<IDataSource, DataSource>(new ContainerControlledLifetimeManager());
-            ioc.RegisterType<IClipboard, ClipboardHelper>();
+            // ClipboardHelper names WPF's IDataObject, which Mono cannot load; no job here reaches the clipboard.
+            ioc.RegisterFactory<IClipboard>(c => null);
             ioc.RegisterType<INotificationService, NotificationService>();
             ioc.RegisterType<ISettingsStorage, SettingsStorage>();
             ioc.RegisterType<ISettingsProvider, JSONSettingsProvider>(new ContainerControlledLifetimeManager());

@@ -4,15 +4,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using BrariVo.Common.App;
 using BrariVo.Common.Communication;
-using BrariVo.Common.Configuration;
-using BrariVo.Common.Data;
-using BrariVo.Common.Environment;
-using BrariVo.Common.UserInterface;
-using BrariVo.Tests.Common;
 using Xunit;
 
 namespace BrariVo.Tests.Stubs
@@ -55,10 +49,7 @@ namespace BrariVo.Tests.Stubs
         [Fact]
         public async Task AutomaticCheckReportsTheNewestVersionOfTheAppcast()
         {
-            var version = new FixedVersion();
-            var settings = new JSONSettingsProvider(new SettingsStorage(new VSLogger(), new JSONConverter()), version);
-            Locator.Use(settings, version);
-            await settings.ReloadAsync();
+            var settings = await TestApp.LoadSettings();
             var appState = new AppStateRecorder();
             var service = new UpdateService(settings, appState);
             var found = new TaskCompletionSource<string>();
@@ -100,18 +91,6 @@ namespace BrariVo.Tests.Stubs
             public readonly List<AppState> States = new List<AppState>();
             public void Initialize() { }
             public Task ChangeState(AppState state) { lock (States) States.Add(state); return Task.CompletedTask; }
-        }
-
-        class FixedVersion : IVersionInfo
-        {
-            public string GetName() => "BrariVo";
-            public string GetPublic() => "1.0.0";
-            public Version GetInternal() => new Version(1, 0, 0, 0);
-            public string GetFullName() => "BrariVo 1.0.0";
-            public string GetUserAgent() => "BrariVoWin/1.0.0.0";
-            public string GetDefaultUserAgent() => "BrariVoWin/1.0.0.0";
-            public string InstallationSource => "Direct";
-            public bool IsBuildInternal => false;
         }
     }
 }

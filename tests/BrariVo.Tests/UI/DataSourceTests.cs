@@ -41,8 +41,9 @@ namespace BrariVo.Tests.UI
 
         async Task Stream()
         {
-            SynchronizationContext.SetSynchronizationContext(new Inline());
             await _source.InitStreaming();
+            // Pushed events are posted to this context; here they run at once.
+            _source.SynchronizationContext = new Inline();
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace BrariVo.Tests.UI
 
             bar.SearchCommand.Execute(null);
 
-            Assert.Equal("http://127.0.0.1:5000/redirect/search?version=BrariVoWin%2f1.0.0.0&query=a%26b+c", browser.Opened);
+            Assert.Equal("http://127.0.0.1:5000/redirect/search?version=BrariVoWin%2f1.0.0.0&token=&query=a%26b+c", browser.Opened);
             Assert.Equal(string.Empty, bar.Text);
         }
 
