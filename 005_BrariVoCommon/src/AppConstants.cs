@@ -1,11 +1,15 @@
+using System;
 using System.IO;
+using BrariVo.Common.Communication;
 using BrariVo.Common.Environment;
 
 namespace BrariVo.Common
 {
 	/// <summary>
-	/// Fixed keys, hosts and links. The API hosts are the ones SettingsContextLocator uses; keys
-	/// of outside services are not part of this source and are left empty.
+	/// Fixed keys, hosts and links. The API hosts are the ones SettingsContextLocator uses, so the
+	/// BrariVoHost setting gives both its host (with port); BrariVoPushHost (host:port) and BrariVoPushKey
+	/// give the push hosts and key in the same way. Keys of outside services are not part of this source
+	/// and are left empty.
 	/// </summary>
 	public class AppConstants : IConstants
 	{
@@ -38,21 +42,26 @@ namespace BrariVo.Common
 
 		public string PusherAppId => string.Empty;
 
-		public string PusherServiceHost => "push.production.example";
+		public string PusherServiceHost => Setting("BrariVoPushHost")?.Split(':')[0] ?? "push.production.example";
 
-		public string BrariVoStagingPusherHost => "push.staging.example";
+		public string BrariVoStagingPusherHost => Setting("BrariVoPushHost") ?? "push.staging.example";
 
-		public string BrariVoStagingPusherKey => string.Empty;
+		public string BrariVoStagingPusherKey => Setting("BrariVoPushKey") ?? string.Empty;
 
-		public string CloudAltAppStagingPusherHost => "push-alt.staging.example";
+		public string CloudAltAppStagingPusherHost => Setting("BrariVoPushHost") ?? "push-alt.staging.example";
 
-		public string BrariVoProductionPusherHost => "push.production.example";
+		public string BrariVoProductionPusherHost => Setting("BrariVoPushHost") ?? "push.production.example";
 
-		public string BrariVoProductionPusherKey => string.Empty;
+		public string BrariVoProductionPusherKey => Setting("BrariVoPushKey") ?? string.Empty;
 
-		public string BrariVoApiProductionHost => "app.production.example";
+		public string BrariVoApiProductionHost => ApiHostSetting ?? "app.production.example";
 
-		public string BrariVoApiStagingHost => "app.staging.example";
+		public string BrariVoApiStagingHost => ApiHostSetting ?? "app.staging.example";
+
+		private static string ApiHostSetting => Setting("BrariVoHost") is string host ? new Uri(host).Authority : null;
+
+		private static string Setting(string name) =>
+			string.IsNullOrWhiteSpace(SettingsContextLocator.GetHostVariable(name)) ? null : SettingsContextLocator.GetHostVariable(name);
 
 		public string SlackClientId => string.Empty;
 

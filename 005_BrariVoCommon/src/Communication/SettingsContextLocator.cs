@@ -53,10 +53,10 @@ namespace BrariVo.Common.Communication
             return new Uri(environmentVariable).ToString();
         }
 
-        private static string GetHostVariable()
+        internal static string GetHostVariable(string name = "BrariVoHost")
         {
-            return System.Environment.GetEnvironmentVariable("BrariVoHost", EnvironmentVariableTarget.User)
-                ?? System.Environment.GetEnvironmentVariable("BrariVoHost");
+            return System.Environment.GetEnvironmentVariable(name, EnvironmentVariableTarget.User)
+                ?? System.Environment.GetEnvironmentVariable(name);
         }
 
         public string GetJwtExchangeHost()

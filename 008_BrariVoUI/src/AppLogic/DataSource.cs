@@ -159,9 +159,9 @@ namespace BrariVo.UI.AppLogic
                             }
                             _logger.Info("[UPDATE] " + e.Data);
                             break;
-                        // Delete events are accepted but do nothing here; Removed is raised only
-                        // through Remove.
+                        // A drop deleted elsewhere leaves the list; the list finds it by Href.
                         case "delete":
+                            OnRemoved(item);
                             break;
                     }
                 }

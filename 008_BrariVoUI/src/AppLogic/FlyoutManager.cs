@@ -461,7 +461,19 @@ namespace BrariVo.UI.AppLogic
             {
                 _systrayIcon = CommonServiceLocator.ServiceLocator.Current.GetInstance<ISystrayIcon>();
             }
+            if (_mouse == null)
+            {
+                // Clicks anywhere on screen are hit-tested: an outside click hides the flyout, and
+                // a drag that began inside the app may not be dropped on it.
+                _mouse = CommonServiceLocator.ServiceLocator.Current.GetInstance<IGlobalMouseListener>();
+                _mouse.MouseDown += MouseListener_MouseDown;
+                _mouse.MouseUp += MouseListener_MouseUp;
+            }
+            // A window pick unhooks the shared listener when it ends, so it is hooked again here.
+            _mouse.Subscribe();
         }
+
+        private IGlobalMouseListener _mouse;
 
         private void EnsureMainHandle()
         {

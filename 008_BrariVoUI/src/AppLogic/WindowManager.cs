@@ -121,6 +121,8 @@ namespace BrariVo.UI.AppLogic
             _flyout.OnScreenshotCoachingOutsideClick += _flyout_OnScreenshotCoachingOutsideClick; ;
 
             _keyboard.KeyUp += _keyboard_KeyUp;
+            // A Print Screen press arms the auto-upload that its key-up runs.
+            _keyboard.KeyDown += (s, e) => { if (e.Data == Key.Snapshot) DoAutoScreenshot = true; };
 
             // Initialize commands
             CreateCommands();
@@ -1287,13 +1289,13 @@ namespace BrariVo.UI.AppLogic
                 try
                 {
                     // No recording view is open, so open one in full screen and track the
-                    // shortcut. The next line reads vm right after ScreenRecording(), so it relies
-                    // on that call having assigned vm before it returns.
+                    // shortcut. ScreenRecording() only queues the view, so the tracking does not
+                    // go through vm.
                     if (vm == null || (vm != null && vm.Toolbar == null))
                     {
                         // Open full screen mode
                         ScreenRecording();
-                        vm.ScreenRecordingViewOpenedTrackingCommand.Execute(CampaignMedium.Shortcut);
+                        CommonServiceLocator.ServiceLocator.Current.GetInstance<ITrackingService>().ScreenRecordingViewOpened(CampaignMedium.Shortcut);
                     }
                     else
                     {
@@ -1333,7 +1335,7 @@ namespace BrariVo.UI.AppLogic
                     if (vm == null || (vm != null && vm.Toolbar == null))
                     {
                         ScreenRecording();
-                        vm.ScreenRecordingViewOpenedTrackingCommand.Execute(CampaignMedium.Shortcut);
+                        CommonServiceLocator.ServiceLocator.Current.GetInstance<ITrackingService>().ScreenRecordingViewOpened(CampaignMedium.Shortcut);
                     }
                     else
                     {

@@ -69,9 +69,15 @@ namespace BrariVo.UI.ViewModels
 			_view?.Freeze();
 		}
 
+		/// <summary>
+		/// Shows a preset area (a picked window, in screen pixels) as the selection; it counts as
+		/// selected, as a dragged one does. Rect.Empty only clears the selection.
+		/// </summary>
 		public void Select(Rect rect)
 		{
 			_view?.Select(rect);
+			if (!rect.IsEmpty)
+				OnAreaSelected(rect);
 		}
 
 		public void HideOverlay()

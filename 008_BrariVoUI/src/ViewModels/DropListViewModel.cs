@@ -751,6 +751,7 @@ namespace BrariVo.UI.ViewModels
                            // Yes or No records a preference and the question is not asked again.
                            // Cancel records nothing, so the question returns on the next capture.
                            if(mb != MessageBoxResult.Cancel) _settings.LaunchViewerUsersPreferences.Add(new LaunchViewerPreference() { LaunchViewer = (mb == MessageBoxResult.Yes), UserId = _sessionManager.Session.Account.ID });
+                           _settings.SaveAsync();
                         }
                     }
                 }

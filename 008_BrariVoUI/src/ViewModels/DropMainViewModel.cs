@@ -834,9 +834,8 @@ namespace BrariVo.UI.ViewModels
                             {
                                 // A file dragged out of the drop cache directory and back in is
                                 // ignored, which avoids re-uploading the app's own cached copy.
-                                // The comparison is by the containing directory name, compared
-                                // exactly.
-                                if (new FileInfo(ServiceLocator.Current.GetInstance<IDropCacheStorageManager>().DirPath).DirectoryName.Equals(new FileInfo(paths[0]).DirectoryName))
+                                // Any file under the cache directory counts, whatever its subfolder.
+                                if (paths[0].StartsWith(ServiceLocator.Current.GetInstance<IDropCacheStorageManager>().DirPath, StringComparison.OrdinalIgnoreCase))
                                 {
                                     return;
                                 }

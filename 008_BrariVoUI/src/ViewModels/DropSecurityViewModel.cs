@@ -352,7 +352,7 @@ namespace BrariVo.UI.ViewModels
         public override bool Initialize(DropItem model)
         {
             base.Initialize(model);
-            DropExpiration = SimpleIoc.Default.GetInstance<DropExpirationViewModel>();
+            DropExpiration = CommonServiceLocator.ServiceLocator.Current.GetInstance<DropExpirationViewModel>();
             DropExpiration.Initialize(model);
             DropExpiration.IsDirty = false;
             return true;

@@ -86,8 +86,9 @@ namespace BrariVo.UI.ViewModels
 		{
 			try
 			{
-				// Same staging/production switch as the Google sign-in, read at click time here.
-				var host = (_settings.UseStagingEnvironment ? _constants.BrariVoApiStagingHost : _constants.BrariVoApiProductionHost);
+				// The API's absolute URL as every service reaches it (staging/production switch, or the
+				// BrariVoHost setting), read at click time here.
+				var host = CommonServiceLocator.ServiceLocator.Current.GetInstance<BrariVo.Data.Core.IBrariVoContextLocator>().GetHostname();
 				var authUrl = await _authService.GetSSOUrl(UserName, host);
 				_windowManager.SignInWithSSO(authUrl);
 			}

@@ -1945,6 +1945,7 @@ namespace BrariVo.UI.ViewModels
 
 			var autostartHelper = ServiceLocator.Current.GetInstance<IAutostartHelper>();
 			IsLaunchAtLoginEnabled = autostartHelper.IsEnabled(_versionInfo.InstallationSource);
+			_IsLaunchAtLoginEnabled_Init = IsLaunchAtLoginEnabled;
 
 			// This runs before any hotkey is loaded, so the remapping in the setter finds only
 			// null hotkeys and changes nothing.
@@ -2049,6 +2050,7 @@ namespace BrariVo.UI.ViewModels
 
 			var autostartHelper = ServiceLocator.Current.GetInstance<IAutostartHelper>();
 
+			_settings.IsLaunchAtLoginEnabled = IsLaunchAtLoginEnabled;
 			// The autostart mechanism depends on the installation source: "WinStore" uses the
 			// store path and anything else uses the direct one.
 			if (IsLaunchAtLoginEnabled)

@@ -16,6 +16,7 @@ using BrariVo.Data.Core;
 using BrariVo.Data.Services;
 using BrariVo.Tests.Stubs;
 using BrariVo.UI.AppLogic;
+using BrariVo.UI.Pusher;
 using CommonServiceLocator;
 using Unity;
 using Unity.Lifetime;
@@ -26,7 +27,9 @@ namespace BrariVo.Tests.Api
     /// <summary>
     /// The program's non-UI classes joined as IoC.cs joins them (same registrations, the locator a
     /// UnityServiceLocator over the container), pointed at the API stand-in on 127.0.0.1 through the
-    /// BrariVoHost setting, with the stand-in's certificate trusted and settings in a folder of the test's own.
+    /// BrariVoHost setting (its TLS address, as the push wrappers ask "https://" + host) and at its push host
+    /// through BrariVoPushHost/BrariVoPushKey, with the stand-in's certificate trusted and settings in a
+    /// folder of the test's own.
     /// </summary>
     sealed class ApiApp : IDisposable
     {
@@ -35,15 +38,14 @@ namespace BrariVo.Tests.Api
         public readonly ApiServerHost Server = new ApiServerHost();
         public readonly UnityContainer Container = new UnityContainer();
         readonly string _home = Path.Combine(Path.GetTempPath(), "brarivo-api-" + Guid.NewGuid().ToString("N"));
-        readonly string _oldDataHome = System.Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        readonly string _oldHost = System.Environment.GetEnvironmentVariable("BrariVoHost");
+        static readonly string[] Variables = { "XDG_DATA_HOME", "BrariVoHost", "BrariVoPushHost", "BrariVoPushKey" };
+        readonly string[] _oldValues = Array.ConvertAll(Variables, System.Environment.GetEnvironmentVariable);
 
         public ApiApp()
         {
             Server.Start();
             Server.AddUser(Email, Password, "free", "Analytical Engines");
-            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", _home);
-            System.Environment.SetEnvironmentVariable("BrariVoHost", Server.BaseUrl);
+            SetVariables(_home, Server.TlsBaseUrl, Server.PushHost, ApiServerHost.PushKey);
             ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) =>
                 errors == System.Net.Security.SslPolicyErrors.None || cert?.GetCertHashString() == Server.Certificate.GetCertHashString();
 
@@ -62,6 +64,8 @@ namespace BrariVo.Tests.Api
             // VersionInfo reads the entry assembly, which here is the test host: a fixed version stands in.
             ioc.RegisterInstance<IVersionInfo>(TestApp.Version);
             ioc.RegisterType<IDropCreator, DropCreator>();
+            ioc.RegisterType<IPusherWrapper, PusherWrapper>("0", new ContainerControlledLifetimeManager());
+            ioc.RegisterType<IPusherWrapper, PurePusherWrapper>("1", new ContainerControlledLifetimeManager());
             ioc.RegisterType<IDataSource, DataSource>(new ContainerControlledLifetimeManager());
             // ClipboardHelper names WPF's IDataObject, which Mono cannot load; no job here reaches the clipboard.
             ioc.RegisterFactory<IClipboard>(c => null);
@@ -90,14 +94,19 @@ namespace BrariVo.Tests.Api
 
         public T Get<T>() => Container.Resolve<T>();
 
+        static void SetVariables(params string[] values)
+        {
+            for (var i = 0; i < Variables.Length; i++)
+                System.Environment.SetEnvironmentVariable(Variables[i], values[i]);
+        }
+
         public async Task<BrariVoSession> SignIn() => await Get<ISessionManager>().BeginSession(Email, Password);
 
         public void Dispose()
         {
             Server.Stop();
             ServicePointManager.ServerCertificateValidationCallback = null;
-            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
-            System.Environment.SetEnvironmentVariable("BrariVoHost", _oldHost);
+            SetVariables(_oldValues);
             if (Directory.Exists(_home))
                 Directory.Delete(_home, true);
         }

@@ -1,25 +1,23 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
-using ApiServer;
-using BrariVo.Common;
 using BrariVo.Common.Communication;
 using BrariVo.Common.Configuration;
-using BrariVo.Common.Environment;
-using BrariVo.Common.UserInterface;
-using BrariVo.Data.Core;
+using BrariVo.Common.Data;
+using BrariVo.Common.Model;
 using BrariVo.Data.Model;
 using BrariVo.Data.Services;
-using BrariVo.UI.Pusher;
-using Newtonsoft.Json;
+using BrariVo.UI.AppLogic;
 using Xunit;
-using ZalbeVo;
 
 namespace BrariVo.Tests.Api
 {
     /// <summary>
-    /// Live updates after sign-in: drops made and deleted through the API reach the push wrapper (PusherWrapper
-    /// over the Pusher client stand-in) as the events DataSource turns into added and removed drops.
+    /// Live updates after sign-in, reached through settings only (BrariVoHost, BrariVoPushHost/Key, UseBrarivoPusher,
+    /// PushNotificationMethod "0"): DataSource.InitStreaming connects the PusherWrapper the locator gives over the
+    /// Pusher client stand-in, and drops made and deleted through the API arrive as added and removed drops.
     /// </summary>
     [Collection("ServiceLocator")]
     public class PushTests : IDisposable
@@ -29,53 +27,53 @@ namespace BrariVo.Tests.Api
         public void Dispose() => _app.Dispose();
 
         [Fact]
-        public async Task UploadedDropArrivesAsCreate_AndDeletedOneAsDelete()
+        public async Task UploadedDropIsAdded_AndDeletedOneRemoved()
         {
-            var sessions = _app.Get<ISessionManager>();
             await _app.SignIn();
             var settings = _app.Get<ISettingsProvider>();
             settings.UseBrarivoPusher = true;
-            var wrapper = new PusherWrapper(_app.Get<ILogger>(), sessions, new LocalPushConstants(_app.Server), settings,
-                _app.Get<PushNotificationsInitService>());
-            var connected = false;
-            for (var attempt = 0; attempt < 3 && !connected; attempt++)
-                connected = await wrapper.Connect();
-            Assert.True(connected);
-            try
-            {
-                var created = Next(wrapper, "create");
-                var path = Path.GetTempFileName();
-                File.WriteAllText(path, "pushed");
-                var drop = await _app.Get<IDropCreator>().UploadFile(path, "pushed.txt", UploadSource.DraggedFile);
-                File.Delete(path);
-                Assert.Equal(drop.Data.Href, JsonConvert.DeserializeObject<BrariVoItem>(await created).Href);
+            settings.PushNotificationMethod = 0;
+            settings.IsPlaySoundsEnabled = false;
+            var source = (DataSource)_app.Get<IDataSource>();
+            await source.InitStreaming();
+            // The UI dispatcher the events are posted to. After raising Added, DataSource copies the link
+            // through IClipboard, which names WPF types Mono cannot load: here it is null and that failure
+            // stays in this context.
+            source.SynchronizationContext = new Dispatcher();
+            var added = Next(h => source.Added += h);
+            var removed = Next(h => source.Removed += h);
 
-                var deleted = Next(wrapper, "delete");
-                await _app.Get<IItemService>().DeleteAsync(drop.Data);
-                Assert.NotNull(JsonConvert.DeserializeObject<BrariVoItem>(await deleted).DeletedAt);
-            }
-            finally
-            {
-                await wrapper.Disconnect();
-            }
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "pushed");
+            var drop = await _app.Get<IDropCreator>().UploadFile(path, "pushed.txt", UploadSource.DraggedFile);
+            File.Delete(path);
+            Assert.Equal(drop.Data.Href, (await added).Data.Href);
+
+            await _app.Get<IItemService>().DeleteAsync(drop.Data);
+            Assert.Equal(drop.Data.Href, (await removed).Data.Href);
+            source.StopStreaming();
         }
 
-        static async Task<string> Next(IPusherWrapper wrapper, string eventName)
+        /// <summary>The first drop raised that is no upload in progress.</summary>
+        static async Task<DropItem> Next(Action<EventHandler<EventArgs<DropItem>>> subscribe)
         {
-            var received = new TaskCompletionSource<string>();
-            wrapper.EventReceived += (s, e) => { if (e.EventName == eventName) received.TrySetResult(e.Data); };
-            Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(10000)));
+            var received = new TaskCompletionSource<DropItem>();
+            subscribe((s, e) => { if (!(e.Data is DropItemInProgress)) received.TrySetResult(e.Data); });
+            var done = await Task.WhenAny(received.Task, Task.Delay(15000));
+            Assert.Same(received.Task, done);
             return received.Task.Result;
         }
 
-        /// <summary>The push hosts and key are fixed constants with no setting: here they name the stand-in's.</summary>
-        class LocalPushConstants : AppConstants, IConstants
+        class Dispatcher : SynchronizationContext
         {
-            readonly ApiServerHost _server;
-            public LocalPushConstants(ApiServerHost server) { _server = server; }
-            public new string BrariVoApiProductionHost => new Uri(_server.TlsBaseUrl).Authority;
-            public new string BrariVoProductionPusherHost => _server.PushHost;
-            public new string BrariVoProductionPusherKey => ApiServerHost.PushKey;
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                var previous = Current;
+                SetSynchronizationContext(this);
+                try { d(state); }
+                catch (Exception) { }
+                finally { SetSynchronizationContext(previous); }
+            }
         }
     }
 }

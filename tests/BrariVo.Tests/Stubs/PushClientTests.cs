@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ApiServer;
-using BrariVo.Common;
 using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
@@ -14,7 +12,7 @@ namespace BrariVo.Tests.Stubs
 {
     /// <summary>
     /// Private-channel auth through PusherWrapper and the `Pusher` client stand-in, after a sign-in,
-    /// against the API stand-in's auth endpoint and push host on 127.0.0.1.
+    /// against the API stand-in's auth endpoint and push host on 127.0.0.1, reached through settings only.
     /// </summary>
     [Collection("ServiceLocator")]
     public class PushClientTests : IDisposable
@@ -40,23 +38,13 @@ namespace BrariVo.Tests.Stubs
 
         async Task<bool> Connect(int attempts)
         {
-            var wrapper = new PusherWrapper(_app.Get<ILogger>(), _app.Get<ISessionManager>(), new LocalConstants(_app.Server),
+            var wrapper = new PusherWrapper(_app.Get<ILogger>(), _app.Get<ISessionManager>(), _app.Get<IConstants>(),
                 _app.Get<ISettingsProvider>(), _app.Get<PushNotificationsInitService>());
             var connected = false;
             for (var attempt = 0; attempt < attempts && !connected; attempt++)
                 connected = await wrapper.Connect();
             await wrapper.Disconnect();
             return connected;
-        }
-
-        /// <summary>The program's constants with the API and push hosts of the stand-in server.</summary>
-        class LocalConstants : AppConstants, IConstants
-        {
-            readonly ApiServerHost _server;
-            public LocalConstants(ApiServerHost server) { _server = server; }
-            public new string BrariVoApiProductionHost => new Uri(_server.TlsBaseUrl).Authority;
-            public new string BrariVoProductionPusherHost => _server.PushHost;
-            public new string BrariVoProductionPusherKey => ApiServerHost.PushKey;
         }
     }
 }

@@ -47,20 +47,24 @@ namespace BrariVo.Tests.UI
         }
 
         [Fact]
-        public async Task PushedUpdate_GivesTheDropWithItsCachePaths_UnlessTheDropIsDeleted()
+        public async Task PushedUpdate_GivesTheDropWithItsCachePaths_AndDeletedDropsAreRemoved()
         {
             var updated = new List<DropItem>();
+            var removed = new List<DropItem>();
             _source.Updated += (s, e) => updated.Add(e.Data);
+            _source.Removed += (s, e) => removed.Add(e.Data);
             await Stream();
 
             _pusher.Raise("update", "{\"id\":7,\"name\":\"Notes.txt\"}");
             _pusher.Raise("update", "{\"id\":8,\"name\":\"Old.txt\",\"deleted_at\":\"2020-01-02T00:00:00Z\"}");
+            _pusher.Raise("delete", "{\"id\":9,\"href\":\"http://127.0.0.1/drops/9\"}");
 
             var drop = Assert.Single(updated);
             Assert.Equal(7, drop.Data.Id);
             Assert.Equal(new DropCacheStorageManager().CreateDropCachePath(drop.Data), drop.CachePath);
             Assert.EndsWith("7.png", drop.ThumbnailPath);
             Assert.Equal(1, _notifications.NothingToDo);
+            Assert.Equal("http://127.0.0.1/drops/9", Assert.Single(removed).Data.Href);
         }
 
         [Fact]

@@ -234,12 +234,16 @@ namespace BrariVo.UI.Pusher.Connections.TEST
         }
         /// <summary>
         /// Disposes the socket and sets it to null, so the next Open builds a new one; errors while
-        /// closing are ignored.
+        /// closing are ignored. The timers stop and the socket's Closed handler is detached first, so
+        /// a requested close neither reconnects nor reads the nulled socket.
         /// </summary>
         public void Close()
         {
             try
             {
+                _pingTimer.Stop();
+                _pongTimer.Stop();
+                _socket.Closed -= OnSocketClosed;
                 if (_socket.State != WebSocket4Net.WebSocketState.Closed)
                 {
                     _socket.Close(1000, "Close requested");
