@@ -38,9 +38,9 @@ namespace ApiServer
             }
             foreach (var d in sso)
                 server.AddSsoDomain(d);
-            Console.WriteLine("API:    " + server.BaseUrl + "   (set BrariVoHost to this)");
-            Console.WriteLine("TLS:    " + server.TlsBaseUrl);
-            Console.WriteLine("Push:   " + server.PushHost);
+            Console.WriteLine("API:    " + server.BaseUrl);
+            Console.WriteLine("TLS:    " + server.TlsBaseUrl + "   (set BrariVoHost to this)");
+            Console.WriteLine("Push:   " + server.PushHost + "   (set BrariVoPushHost to this, BrariVoPushKey to " + ApiServerHost.PushKey + ")");
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();
