@@ -61,7 +61,7 @@ namespace BrariVo.Common
 		private static string ApiHostSetting => Setting("BrariVoHost") is string host ? new Uri(host).Authority : null;
 
 		private static string Setting(string name) =>
-			string.IsNullOrWhiteSpace(SettingsContextLocator.GetHostVariable(name)) ? null : SettingsContextLocator.GetHostVariable(name);
+			SettingsContextLocator.GetHostVariable(name) is string value && value.Trim().Length > 0 ? value : null;
 
 		public string SlackClientId => string.Empty;
 

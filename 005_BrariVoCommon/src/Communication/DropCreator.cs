@@ -113,9 +113,11 @@ namespace BrariVo.Common.Communication
                 if (toReplace == null)
                 {
                     // Only new items start the creation check; a replacement keeps its existing
-                    // entry.
+                    // entry, which the update check below refreshes.
                     _dataSource.StartDropCreationCheck(response);
                 }
+                else
+                    _dataSource.StartDropUpdateCheck(response);
 
                 return new DropItem(response);
             }

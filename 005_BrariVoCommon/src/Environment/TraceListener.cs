@@ -33,7 +33,7 @@ namespace BrariVo.Common.Environment
 				{
 					Directory.CreateDirectory(directory);
 				}
-				if(_settings.Log)
+				if(_settings.Log && listener == null)
 				{
 					// The file name is month.day.year; CleanOldFiles parses names with the same
 					// pattern, so both must change together.

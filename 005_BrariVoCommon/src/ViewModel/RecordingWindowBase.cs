@@ -32,7 +32,7 @@ namespace BrariVo.Common.ViewModel
         }
 
         /// <summary>
-        /// Null means no limit. Without a session and account, or for a mode other than VideoHd or
+        /// Null means no limit. Without a session and account, or for a mode other than VideoHd (Video) or
         /// VideoGif, the limit is 30 seconds.
         /// </summary>
         protected TimeSpan? GetVideoLengthLimit(RecordingMode mode)
@@ -41,6 +41,7 @@ namespace BrariVo.Common.ViewModel
                 switch(mode)
                 {
                     case RecordingMode.VideoHd:
+                    case RecordingMode.Video:
                         return GetHdRecordingLimit();
 
                     case RecordingMode.VideoGif:

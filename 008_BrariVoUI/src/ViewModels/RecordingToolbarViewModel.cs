@@ -116,15 +116,29 @@ namespace BrariVo.UI.ViewModels
 		}
 
 		private RecordingMode _recordingMode;
+		/// <summary>
+		/// The settings' default VideoHd is taken as Video, the video mode a finished recording is
+		/// processed in.
+		/// </summary>
 		public RecordingMode RecordingMode
 		{
 			get => _recordingMode;
 			set
 			{
-				if (Set(ref _recordingMode, value))
+				if (Set(ref _recordingMode, value == RecordingMode.VideoHd ? RecordingMode.Video : value))
+				{
 					RaisePropertyChanged(nameof(VideoQuality));
+					RaisePropertyChanged(nameof(IsHdChecked));
+					RaisePropertyChanged(nameof(IsGifChecked));
+					RaisePropertyChanged(nameof(IsScreenshotChecked));
+				}
 			}
 		}
+
+		// The toolbar's format boxes: checking one picks its mode; unchecking keeps the mode.
+		public bool IsHdChecked { get => RecordingMode == RecordingMode.Video; set { if (value) RecordingMode = RecordingMode.Video; } }
+		public bool IsGifChecked { get => RecordingMode == RecordingMode.Gif; set { if (value) RecordingMode = RecordingMode.Gif; } }
+		public bool IsScreenshotChecked { get => RecordingMode == RecordingMode.Screenshot; set { if (value) RecordingMode = RecordingMode.Screenshot; } }
 
 		public VideoQuality VideoQuality => RecordingMode == RecordingMode.Gif ? VideoQuality.medium : VideoQuality.high;
 

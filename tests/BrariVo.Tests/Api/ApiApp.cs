@@ -67,7 +67,8 @@ namespace BrariVo.Tests.Api
             ioc.RegisterType<IPusherWrapper, PusherWrapper>("0", new ContainerControlledLifetimeManager());
             ioc.RegisterType<IPusherWrapper, PurePusherWrapper>("1", new ContainerControlledLifetimeManager());
             ioc.RegisterType<IDataSource, DataSource>(new ContainerControlledLifetimeManager());
-            // ClipboardHelper names WPF's IDataObject, which Mono cannot load; no job here reaches the clipboard.
+            // ClipboardHelper names WPF's IDataObject, which Mono cannot load; only DataSource's copy of a pushed
+            // drop's link reaches it here (PushTests).
             ioc.RegisterFactory<IClipboard>(c => null);
             ioc.RegisterType<INotificationService, NotificationService>();
             ioc.RegisterType<ISettingsStorage, SettingsStorage>();

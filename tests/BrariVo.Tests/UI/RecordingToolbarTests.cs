@@ -51,5 +51,21 @@ namespace BrariVo.Tests.UI
             Assert.False(_toolbar.IsPaused);
             Assert.Equal(new[] { "pause Hotkey", "start Toolbar", "finish Toolbar", "full screen Fullscreen" }, _events);
         }
+
+        [Fact]
+        public void FormatBoxes_PickTheModeTheRecordingIsProcessedIn()
+        {
+            _toolbar.RecordingMode = RecordingMode.VideoHd; // the settings' default
+            Assert.Equal(RecordingMode.Video, _toolbar.RecordingMode);
+            Assert.True(_toolbar.IsHdChecked);
+
+            _toolbar.IsGifChecked = true;
+            _toolbar.IsGifChecked = false;
+            Assert.Equal(RecordingMode.Gif, _toolbar.RecordingMode);
+            Assert.False(_toolbar.IsHdChecked);
+
+            _toolbar.IsScreenshotChecked = true;
+            Assert.Equal(RecordingMode.Screenshot, _toolbar.RecordingMode);
+        }
     }
 }
