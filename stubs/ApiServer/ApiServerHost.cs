@@ -501,8 +501,9 @@ namespace ApiServer
             });
         }
 
-        /// <summary>On the push host: Mono's HttpListener refuses a POST without Content-Length (411), which the authorizers send.</summary>
-        private string PushAuthUrl(User user) => "http://" + PushHost + "/pusher/auth?token=" + user.Token;
+        /// <summary>On the TLS front end: Mono's HttpListener refuses a POST without Content-Length (411), which the
+        /// authorizers send, and PurePusherWrapper first probes "https://" + the auth URL's host.</summary>
+        private string PushAuthUrl(User user) => TlsBaseUrl + "pusher/auth?token=" + user.Token;
 
         private ApiResponse ChannelAuth(ApiRequest r, User user)
         {

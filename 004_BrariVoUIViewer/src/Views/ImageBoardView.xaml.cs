@@ -163,6 +163,12 @@ namespace BrariVo.UI.Viewer.Views
 	        {
 		        child.Move(-(new System.Windows.Vector(xDiff, yDiff) / 2));
 	        }
+	        // While BoardSaver renders (zoom set to 1), the image sits in the container: it moves with the shapes.
+	        if (MainImage.Parent == ShapeContainer)
+	        {
+		        Canvas.SetLeft(MainImage, Canvas.GetLeft(MainImage) + (e.NewSize.Width - size.Width) / 2);
+		        Canvas.SetTop(MainImage, Canvas.GetTop(MainImage) + (e.NewSize.Height - size.Height) / 2);
+	        }
             CenterScroll();
         }
 

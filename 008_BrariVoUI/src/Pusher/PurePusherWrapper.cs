@@ -93,7 +93,7 @@ namespace BrariVo.UI.Pusher
                     var authUri = new Uri(config.AuthorizationUrl);
 
                     //Check if we can reach the host name before trying to connect via websockets            
-                    var canResolveAuthHost = await CanReachHost(authUri.Host);
+                    var canResolveAuthHost = await CanReachHost(authUri.Authority);
                     var canResolvePusherDns = await CanResolveHost(_constants.PusherServiceHost);
 
                     // Both the auth host must answer a HEAD request with 200 and the push host

@@ -152,6 +152,7 @@ namespace BrariVo.UI.ViewModels
                         try
                         {
                             _settings.CustomAutoDestroy = option.Data;
+                            await _settings.SaveAsync();
                         }
                         catch (Exception fakeEx)
                         {
