@@ -3,6 +3,7 @@ using BrariVo.Common.UserInterface.Tracking;
 using ZalbeVo;
 using GalaSoft.MvvmLight;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 
@@ -56,6 +57,17 @@ namespace BrariVo.Common.UserInterface
         }
 
         /// <summary>
+        /// The member's first declared name. Enum.GetName may give any of the names that share a
+        /// value, so for an enum with later aliases it would send the alias; null for a value that
+        /// has no member, as Enum.GetName gives.
+        /// </summary>
+        private static string GetName<TEnum>(TEnum value) where TEnum : struct
+        {
+            return typeof(TEnum).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .FirstOrDefault(field => field.GetValue(null).Equals(value))?.Name;
+        }
+
+        /// <summary>
         /// Every typed event method funnels through here. The factory builds the bucket from the
         /// name, the optional medium and the optional property list, so a null medium or null list
         /// is passed on unchanged.
@@ -98,7 +110,7 @@ namespace BrariVo.Common.UserInterface
             var props = new PropList
                 {
                     {"success", ToString(success)},
-                    {"auth_method", Enum.GetName(typeof(AuthMethod), authMethod)}
+                    {"auth_method", GetName(authMethod)}
                 };
 
             if (!string.IsNullOrWhiteSpace(reason))
@@ -382,7 +394,7 @@ namespace BrariVo.Common.UserInterface
                     medium,
                     new PropList
                     {
-                        {"type", Enum.GetName(typeof(ContentCopyType), contentType)}
+                        {"type", GetName(contentType)}
                     });
         }
 
@@ -486,7 +498,7 @@ namespace BrariVo.Common.UserInterface
                     medium,
                     new PropList
                     {
-                        {"type", Enum.GetName(typeof(ScreenshotStartedType), type)}
+                        {"type", GetName(type)}
                     });
         }
 
@@ -497,7 +509,7 @@ namespace BrariVo.Common.UserInterface
         }
 
         /// <summary>
-        /// The quality must be a defined VideoQuality member. Enum.GetName returns null for any
+        /// The quality must be a defined VideoQuality member. GetName returns null for any
         /// other value, and calling ToLower on that null throws before anything is sent. The same
         /// holds for every recording method below that lowercases the quality.
         /// </summary>
@@ -521,7 +533,7 @@ namespace BrariVo.Common.UserInterface
                     new PropList
                     {
                         {"sound", ToString(sound)},
-                        {"quality", Enum.GetName(typeof(VideoQuality), quality).ToLower()},
+                        {"quality", GetName(quality).ToLower()},
                         {"fullscreen", ToString(fullscreen)},
                         {"hardware_acceleration", ToString(hardwreAcceleration)},
                         {"compression", imageQuality.ToString()},
@@ -555,7 +567,7 @@ namespace BrariVo.Common.UserInterface
                     new PropList
                     {
                         {"sound", ToString(sound)},
-                        {"quality", Enum.GetName(typeof(VideoQuality), quality).ToLower()},
+                        {"quality", GetName(quality).ToLower()},
                         {"fullscreen", ToString(fullscreen)},
                         {"duration", RoundDuration(duration)},
                         {"hardware_acceleration", ToString(hardwareAcceleration)},
@@ -616,7 +628,7 @@ namespace BrariVo.Common.UserInterface
                     new PropList
                     {
                         {"sound", ToString(sound)},
-                        {"quality", Enum.GetName(typeof(VideoQuality), quality).ToLower()},
+                        {"quality", GetName(quality).ToLower()},
                         {"fullscreen", ToString(fullscreen)},
                     });
         }
@@ -632,7 +644,7 @@ namespace BrariVo.Common.UserInterface
                     new PropList
                     {
                         {"sound", ToString(sound)},
-                        {"quality", Enum.GetName(typeof(VideoQuality), quality).ToLower()},
+                        {"quality", GetName(quality).ToLower()},
                         {"duration", RoundDuration(duration)}
                     });
         }
