@@ -164,6 +164,14 @@ namespace ApiServer
             catch { return new JObject(); }
         }
 
+        /// <summary>The "page" (from 1) and "per_page" query values, where missing or not positive 1 and defaultPerPage.</summary>
+        private static (int page, int perPage) Paging(ApiRequest r, int defaultPerPage)
+        {
+            int.TryParse(r.Query["per_page"], out var perPage);
+            int.TryParse(r.Query["page"], out var page);
+            return (page > 0 ? page : 1, perPage > 0 ? perPage : defaultPerPage);
+        }
+
         private static ApiResponse Challenge()
         {
             var resp = ApiResponse.Error(401, "You need to sign in or sign up before continuing.");
@@ -202,34 +210,31 @@ namespace ApiServer
             return cookie.Success ? _users.FirstOrDefault(u => u.SessionId == cookie.Groups[1].Value) : null;
         }
 
-        private string Jwt(User user)
+        private static string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
+        private string JwtSignature(string head, string payload)
         {
-            string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            var head = B64(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));
-            var payload = B64(Encoding.UTF8.GetBytes(new JObject { ["sub"] = user.Id, ["email"] = user.Email, ["iat"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() }.ToString(Newtonsoft.Json.Formatting.None)));
             using (var h = new HMACSHA256(Encoding.UTF8.GetBytes(_secret)))
-                return head + "." + payload + "." + B64(h.ComputeHash(Encoding.UTF8.GetBytes(head + "." + payload)));
+                return B64(h.ComputeHash(Encoding.UTF8.GetBytes(head + "." + payload)));
         }
 
+        private string Jwt(User user)
+        {
+            var head = B64(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));
+            var payload = B64(Encoding.UTF8.GetBytes(new JObject { ["sub"] = user.Id, ["email"] = user.Email, ["iat"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() }.ToString(Newtonsoft.Json.Formatting.None)));
+            return head + "." + payload + "." + JwtSignature(head, payload);
+        }
+
+        /// <summary>The user the JWT's "sub" names, once its signature is checked.</summary>
         private User UserOfJwt(string jwt)
         {
             var parts = jwt.Split('.');
-            if (parts.Length != 3)
+            if (parts.Length != 3 || JwtSignature(parts[0], parts[1]) != parts[2])
                 return null;
-            return _users.FirstOrDefault(u => VerifyJwt(u, parts));
-        }
-
-        private bool VerifyJwt(User u, string[] parts)
-        {
-            string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            using (var h = new HMACSHA256(Encoding.UTF8.GetBytes(_secret)))
-            {
-                if (B64(h.ComputeHash(Encoding.UTF8.GetBytes(parts[0] + "." + parts[1]))) != parts[2])
-                    return false;
-            }
             var json = parts[1].Replace('-', '+').Replace('_', '/');
             json = json.PadRight(json.Length + (4 - json.Length % 4) % 4, '=');
-            return (int?)JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(json)))["sub"] == u.Id;
+            var sub = (int?)JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(json)))["sub"];
+            return _users.FirstOrDefault(u => u.Id == sub);
         }
 
         #endregion
@@ -542,10 +547,7 @@ namespace ApiServer
 
         private ApiResponse ListItems(ApiRequest r, User user)
         {
-            int.TryParse(r.Query["per_page"], out var perPage);
-            int.TryParse(r.Query["page"], out var page);
-            perPage = perPage > 0 ? perPage : 20;
-            page = page > 0 ? page : 1;
+            var (page, perPage) = Paging(r, 20);
             var items = _drops.Where(d => d.OwnerId == user.Id && d.DeletedAt == null)
                 .OrderByDescending(d => d.CreatedAt).ThenByDescending(d => d.Id)
                 .Skip((page - 1) * perPage).Take(perPage);
@@ -743,7 +745,7 @@ namespace ApiServer
                 return S3Error(400, "EntityTooLarge", "Your proposed upload exceeds the maximum allowed size.");
             key = key.Replace("${filename}", fileName);
             var userId = int.Parse(prefix.Split('/')[1]);
-            _uploads[key] = new PendingUpload { Key = key, UserId = userId, FileName = fileName, Content = file };
+            _uploads[key] = new PendingUpload { UserId = userId, FileName = fileName, Content = file };
             string etag;
             using (var md5 = MD5.Create())
                 etag = string.Concat(md5.ComputeHash(file).Select(b => b.ToString("x2")));
@@ -803,10 +805,7 @@ namespace ApiServer
             }
             if (r.Method != "GET")
                 return ApiResponse.Error(405, "Method not allowed");
-            int.TryParse(r.Query["per_page"], out var perPage);
-            int.TryParse(r.Query["page"], out var page);
-            perPage = perPage > 0 ? perPage : 25;
-            page = page > 0 ? page : 1;
+            var (page, perPage) = Paging(r, 25);
             var last = Math.Max(1, (d.Comments.Count + perPage - 1) / perPage);
             return ApiResponse.Json(new JObject
             {

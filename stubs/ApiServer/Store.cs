@@ -164,7 +164,7 @@ namespace ApiServer
     public class PendingUpload
     {
         public int UserId;
-        public string Key, FileName;
+        public string FileName;
         public byte[] Content;
     }
 }

@@ -10,21 +10,17 @@ namespace MoreZipFileExtensions
         /// <summary>Adds every file under the folder as entryName/relative/path; returns the folder's own entry.</summary>
         public static ZipArchiveEntry CreateEntryFromFolder(this ZipArchive archive, string sourceDirectoryName, string entryName)
         {
-            var root = new DirectoryInfo(sourceDirectoryName);
-            var rootEntry = archive.CreateEntry(entryName.TrimEnd('/') + "/");
-            AddFolder(archive, root, entryName.TrimEnd('/'));
-            return rootEntry;
+            return AddFolder(archive, new DirectoryInfo(sourceDirectoryName), entryName.TrimEnd('/'));
         }
 
-        private static void AddFolder(ZipArchive archive, DirectoryInfo folder, string entryName)
+        private static ZipArchiveEntry AddFolder(ZipArchive archive, DirectoryInfo folder, string entryName)
         {
+            var folderEntry = archive.CreateEntry(entryName + "/");
             foreach (var file in folder.GetFiles())
                 archive.CreateEntryFromFile(file.FullName, entryName + "/" + file.Name);
             foreach (var sub in folder.GetDirectories())
-            {
-                archive.CreateEntry(entryName + "/" + sub.Name + "/");
                 AddFolder(archive, sub, entryName + "/" + sub.Name);
-            }
+            return folderEntry;
         }
     }
 }

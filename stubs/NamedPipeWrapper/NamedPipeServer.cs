@@ -14,7 +14,6 @@ namespace NamedPipeWrapper
         private readonly List<NamedPipeConnection<T, T>> _connections = new List<NamedPipeConnection<T, T>>();
         private CancellationTokenSource _stop;
         private NamedPipeServerStream _listening;
-        private volatile bool _running;
 
         public event ConnectionMessageEventHandler<T, T> ClientMessage;
 
@@ -25,7 +24,6 @@ namespace NamedPipeWrapper
 
         public void Start()
         {
-            _running = true;
             _stop = new CancellationTokenSource();
             new Thread(ListenLoop) { IsBackground = true, Name = "NamedPipeServer " + _pipeName }.Start();
         }
@@ -59,7 +57,7 @@ namespace NamedPipeWrapper
                 lock (_connections)
                 {
                     _listening = null;
-                    if (!_running)
+                    if (stop.IsCancellationRequested)
                     {
                         connection.Close();
                         return;
@@ -76,7 +74,6 @@ namespace NamedPipeWrapper
             NamedPipeConnection<T, T>[] open;
             lock (_connections)
             {
-                _running = false;
                 _stop?.Cancel();
                 _listening?.Dispose();
                 _listening = null;

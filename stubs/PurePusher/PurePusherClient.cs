@@ -233,10 +233,9 @@ namespace PurePusher
             var socket = _socket;
             if (socket == null || socket.State != WebSocketState.Open)
                 throw new InvalidOperationException("The push connection is not open.");
-            var text = Encoding.UTF8.GetString(_serializer.Serialize(frame));
+            var bytes = _serializer.Serialize(frame);
             if (_options.DebugMode)
-                Trace.WriteLine("[PurePusher] > " + text);
-            var bytes = Encoding.UTF8.GetBytes(text);
+                Trace.WriteLine("[PurePusher] > " + Encoding.UTF8.GetString(bytes));
             _sendLock.Wait();
             try
             {

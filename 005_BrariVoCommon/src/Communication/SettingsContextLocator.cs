@@ -62,8 +62,9 @@ namespace BrariVo.Common.Communication
         public string GetJwtExchangeHost()
         {
             // With BrariVoHost set, the exchange is at "graphql" under that host.
-            if (!string.IsNullOrWhiteSpace(GetHostVariable()))
-                return new Uri(new Uri(GetHostVariable()), "graphql").ToString();
+            var host = GetHostVariable();
+            if (!string.IsNullOrWhiteSpace(host))
+                return new Uri(new Uri(host), "graphql").ToString();
             if (_settings.UseStagingEnvironment)
                 return "http://auth.staging.example/graphql";
             else

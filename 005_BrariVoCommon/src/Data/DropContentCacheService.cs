@@ -97,12 +97,14 @@ namespace BrariVo.Common.Data
 
 		private void KeepQuota(string keepPath)
 		{
-			var size = _storage.GetDirectorySize(_storage.DirPath);
+			var allFiles = _storage.GetAllFiles(_storage.DirPath);
+			var size = _storage.SumFilesSize(allFiles);
 			if (size <= MaxCacheSize)
 				return;
 
-			var files = _storage.GetAllFiles(_storage.DirPath)
-				.Where(x => x.FullName != Path.GetFullPath(keepPath))
+			var keepFullPath = Path.GetFullPath(keepPath);
+			var files = allFiles
+				.Where(x => x.FullName != keepFullPath)
 				.OrderBy(x => x.LastAccessTimeUtc)
 				.ToList();
 			_storage.FreeStorage(size - MaxCacheSize, files);

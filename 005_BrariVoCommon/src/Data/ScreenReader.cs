@@ -23,14 +23,8 @@ namespace BrariVo.Common.Data
 			return Task.Run(() =>
 			{
 				var bounds = new Rectangle((int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(width), (int)Math.Round(height));
-				var bitmap = new Bitmap(bounds.Width, bounds.Height);
-				using (var g = Graphics.FromImage(bitmap))
-				{
-					g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size, CopyPixelOperation.SourceCopy);
-					if (includeCursor)
-						MouseCursor.Draw(g, p => new Point(p.X - bounds.X, p.Y - bounds.Y));
-				}
-				return bitmap;
+				using (var provider = new RegionProvider(bounds, includeCursor))
+					return provider.Capture();
 			});
 		}
 	}

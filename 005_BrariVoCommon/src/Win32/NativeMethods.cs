@@ -36,15 +36,6 @@ namespace BrariVo.Common.Win32
             public IntPtr ExtraInfo;
         }
 
-        [StructLayout(LayoutKind.Sequential)]
-        private struct RECT
-        {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
-        }
-
         [Flags]
         public enum SetWindowPos_Cmd : uint
         {
@@ -110,8 +101,8 @@ namespace BrariVo.Common.Win32
 
         public static System.Drawing.Rectangle GetWindowRectangle(IntPtr hWnd)
         {
-            RECT rect;
-            GetWindowRect(hWnd, out rect);
+            RecordingV3.RECT rect;
+            RecordingV2.User32.GetWindowRect(hWnd, out rect);
             return System.Drawing.Rectangle.FromLTRB(rect.Left, rect.Top, rect.Right, rect.Bottom);
         }
 
@@ -137,10 +128,6 @@ namespace BrariVo.Common.Win32
 
         [DllImport("user32.dll")]
         private static extern IntPtr GetWindow(IntPtr hWnd, uint uCmd);
-
-        [DllImport("user32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         private static extern int GetWindowTextLength(IntPtr hWnd);

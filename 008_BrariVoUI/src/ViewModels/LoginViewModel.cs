@@ -95,8 +95,6 @@ namespace BrariVo.UI.ViewModels
 
 			this.IsSignupProcess = false;
 
-			// Commands are built here, so they exist before the view binds to them.
-			CreateCommands();
 			// Sets the button caption once at startup; afterwards IsSignupProcess refreshes it
 			// whenever it changes.
 			this.ResetCaptions();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using ApiServer;
@@ -14,6 +13,7 @@ using BrariVo.Common.Services;
 using BrariVo.Common.UserInterface;
 using BrariVo.Data.Core;
 using BrariVo.Data.Services;
+using BrariVo.Tests.Common;
 using BrariVo.Tests.Stubs;
 using BrariVo.UI.AppLogic;
 using BrariVo.UI.Pusher;
@@ -37,15 +37,17 @@ namespace BrariVo.Tests.Api
 
         public readonly ApiServerHost Server = new ApiServerHost();
         public readonly UnityContainer Container = new UnityContainer();
-        readonly string _home = Path.Combine(Path.GetTempPath(), "brarivo-api-" + Guid.NewGuid().ToString("N"));
-        static readonly string[] Variables = { "XDG_DATA_HOME", "BrariVoHost", "BrariVoPushHost", "BrariVoPushKey" };
-        readonly string[] _oldValues = Array.ConvertAll(Variables, System.Environment.GetEnvironmentVariable);
+        readonly TempFolder _home = new TempFolder("brarivo-api-");
+        readonly EnvironmentVariables _variables = new EnvironmentVariables();
 
         public ApiApp()
         {
             Server.Start();
             Server.AddUser(Email, Password, "free", "Analytical Engines");
-            SetVariables(_home, Server.TlsBaseUrl, Server.PushHost, ApiServerHost.PushKey);
+            _variables.Set("XDG_DATA_HOME", _home.Path);
+            _variables.Set("BrariVoHost", Server.TlsBaseUrl);
+            _variables.Set("BrariVoPushHost", Server.PushHost);
+            _variables.Set("BrariVoPushKey", ApiServerHost.PushKey);
             ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) =>
                 errors == System.Net.Security.SslPolicyErrors.None || cert?.GetCertHashString() == Server.Certificate.GetCertHashString();
 
@@ -95,21 +97,14 @@ namespace BrariVo.Tests.Api
 
         public T Get<T>() => Container.Resolve<T>();
 
-        static void SetVariables(params string[] values)
-        {
-            for (var i = 0; i < Variables.Length; i++)
-                System.Environment.SetEnvironmentVariable(Variables[i], values[i]);
-        }
-
         public async Task<BrariVoSession> SignIn() => await Get<ISessionManager>().BeginSession(Email, Password);
 
         public void Dispose()
         {
             Server.Stop();
             ServicePointManager.ServerCertificateValidationCallback = null;
-            SetVariables(_oldValues);
-            if (Directory.Exists(_home))
-                Directory.Delete(_home, true);
+            _variables.Dispose();
+            _home.Dispose();
         }
     }
 }

@@ -11,6 +11,7 @@ using BrariVo.Common.UserInterface;
 using BrariVo.Data.Exceptions;
 using BrariVo.Data.Model;
 using BrariVo.Data.Services;
+using BrariVo.Tests.Common;
 using BrariVo.UI.AppLogic.Restrictions;
 using Xunit;
 using ZalbeVo;
@@ -24,22 +25,17 @@ namespace BrariVo.Tests.Api
     public class ApiJobsTests : IDisposable
     {
         readonly ApiApp _app = new ApiApp();
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "brarivo-api-files-" + Guid.NewGuid().ToString("N"));
-
-        public ApiJobsTests()
-        {
-            Directory.CreateDirectory(_dir);
-        }
+        readonly TempFolder _dir = new TempFolder("brarivo-api-files-");
 
         public void Dispose()
         {
             _app.Dispose();
-            Directory.Delete(_dir, true);
+            _dir.Dispose();
         }
 
         async Task<DropItem> Upload(string name, byte[] content)
         {
-            var path = Path.Combine(_dir, name);
+            var path = Path.Combine(_dir.Path, name);
             File.WriteAllBytes(path, content);
             return await _app.Get<IDropCreator>().UploadFile(path, null, UploadSource.DraggedFile);
         }

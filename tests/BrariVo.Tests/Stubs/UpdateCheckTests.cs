@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using BrariVo.Common.App;
 using BrariVo.Common.Communication;
+using BrariVo.Tests.Common;
+using BrariVo.Tests.Data;
 using Xunit;
 
 namespace BrariVo.Tests.Stubs
@@ -23,27 +21,22 @@ namespace BrariVo.Tests.Stubs
             + "<item><enclosure url=\"http://127.0.0.1/BrariVo-999.10.0.msi\" sparkle:version=\"999.10.0\"/></item>"
             + "<item><enclosure url=\"http://127.0.0.1/BrariVo-1.0.msi\" sparkle:version=\"1.0\"/></item></channel></rss>";
 
-        readonly HttpListener _feed = new HttpListener();
-        readonly string _home = Path.Combine(Path.GetTempPath(), "brarivo-update-" + Guid.NewGuid().ToString("N"));
-        readonly string _oldDataHome = System.Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        // The appcast host (the locator LocalApi sets is replaced by TestApp.LoadSettings).
+        readonly LocalApi _feed = new LocalApi { Body = Appcast };
+        readonly TempFolder _home = new TempFolder("brarivo-update-");
+        readonly EnvironmentVariables _variables = new EnvironmentVariables();
 
         public UpdateCheckTests()
         {
-            var port = FreePort();
-            _feed.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _feed.Start();
-            Task.Run(Serve);
-            System.Environment.SetEnvironmentVariable("SUFeedURL", $"http://127.0.0.1:{port}/appcast.xml");
-            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", _home);
+            _variables.Set("SUFeedURL", _feed.Url + "appcast.xml");
+            _variables.Set("XDG_DATA_HOME", _home.Path);
         }
 
         public void Dispose()
         {
-            System.Environment.SetEnvironmentVariable("SUFeedURL", null);
-            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
-            _feed.Close();
-            if (Directory.Exists(_home))
-                Directory.Delete(_home, true);
+            _variables.Dispose();
+            _feed.Dispose();
+            _home.Dispose();
         }
 
         [Fact]
@@ -61,29 +54,6 @@ namespace BrariVo.Tests.Stubs
             Assert.Equal("999.10.0", found.Task.Result);
             Assert.True(service.IsUpdateAvailable);
             Assert.Contains(AppState.UpdateAvailable, appState.States);
-        }
-
-        async Task Serve()
-        {
-            while (_feed.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _feed.GetContextAsync(); }
-                catch (Exception) { return; }
-                var body = Encoding.UTF8.GetBytes(Appcast);
-                context.Response.ContentType = "application/rss+xml";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
-        }
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         class AppStateRecorder : IAppStateNotifier

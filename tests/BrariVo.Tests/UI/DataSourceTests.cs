@@ -12,6 +12,7 @@ using BrariVo.Common.Model;
 using BrariVo.Common.UserInterface;
 using BrariVo.Data.Uploading;
 using BrariVo.Tests.Common;
+using BrariVo.Tests.Stubs;
 using BrariVo.UI.AppLogic;
 using ZalbeVo;
 using Xunit;
@@ -29,11 +30,11 @@ namespace BrariVo.Tests.UI
         readonly Notifications _notifications = new Notifications();
         readonly Pusher _pusher = new Pusher();
         readonly DataSource _source;
-        readonly JSONSettingsProvider _settings = new JSONSettingsProvider(new MemoryStorage(), new FixedVersion());
+        readonly JSONSettingsProvider _settings = new JSONSettingsProvider(new MemoryStorage(), TestApp.Version);
 
         public DataSourceTests()
         {
-            Locator.Use(_settings, new FixedVersion(), _pusher);
+            Locator.Use(_settings, TestApp.Version, _pusher);
             _settings.ReloadAsync().Wait();
             // Clipboard and sound are left out: only drops still uploading may reach them here.
             _source = new DataSource(new DropCacheStorageManager(), _notifications, null, null, new VSLogger(), _settings);

@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using BrariVo.Common.Communication;
 using BrariVo.Common.Environment;
 using BrariVo.Common.UserInterface;
+using BrariVo.Tests.Common;
+using BrariVo.Tests.Stubs;
 using BrariVo.UI.AppLogic;
 using BrariVo.UI.ViewModels;
 using Xunit;
@@ -16,17 +18,17 @@ namespace BrariVo.Tests.UI
     [Collection("ServiceLocator")]
     public class DropSearchTests : IDisposable
     {
-        readonly string _oldHost = System.Environment.GetEnvironmentVariable("BrariVoHost");
+        readonly EnvironmentVariables _variables = new EnvironmentVariables();
 
-        public DropSearchTests() => System.Environment.SetEnvironmentVariable("BrariVoHost", "http://127.0.0.1:5000/");
+        public DropSearchTests() => _variables.Set("BrariVoHost", "http://127.0.0.1:5000/");
 
-        public void Dispose() => System.Environment.SetEnvironmentVariable("BrariVoHost", _oldHost);
+        public void Dispose() => _variables.Dispose();
 
         [Fact]
         public void Search_OpensTheSearchPageWithTheEscapedText_AndClearsTheBar()
         {
             var browser = new Browser();
-            var navigator = new BrariVoNavigator(new SignedOut(), null, browser, new FixedVersion(), new SettingsContextLocator(null));
+            var navigator = new BrariVoNavigator(new SignedOut(), null, browser, TestApp.Version, new SettingsContextLocator(null));
             var bar = new DropSearchBarViewModel(navigator) { Text = "a&b c" };
 
             bar.SearchCommand.Execute(null);

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using BrariVo.Common;
 using BrariVo.Common.Environment;
 using BrariVo.Common.Model;
+using BrariVo.Tests.Common;
 using BrariVo.UI.ViewModels;
 using Xunit;
 
@@ -17,21 +18,20 @@ namespace BrariVo.Tests.UI
     /// </summary>
     public class MovieBuilderTests : IDisposable
     {
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "brarivo-movie-" + Guid.NewGuid().ToString("N"));
+        readonly TempFolder _dir = new TempFolder("brarivo-movie-");
         readonly string _video;
         readonly string _audio;
         readonly MovieBuilder _builder = new MovieBuilder(new VSLogger(), new FileNameGenerator());
 
         public MovieBuilderTests()
         {
-            Directory.CreateDirectory(_dir);
-            _video = Path.Combine(_dir, "stream.m4v");
-            _audio = Path.Combine(_dir, "stream.wav");
+            _video = Path.Combine(_dir.Path, "stream.m4v");
+            _audio = Path.Combine(_dir.Path, "stream.wav");
             Run("ffmpeg", $"-y -f lavfi -i testsrc=size=101x57:rate=10 -t 1 -c:v mpeg4 \"{_video}\"");
             Run("ffmpeg", $"-y -f lavfi -i sine=frequency=440:duration=1 \"{_audio}\"");
         }
 
-        public void Dispose() => Directory.Delete(_dir, true);
+        public void Dispose() => _dir.Dispose();
 
         static string Run(string file, string args)
         {
@@ -54,7 +54,7 @@ namespace BrariVo.Tests.UI
         {
             var output = await _builder.ToMp4(_video, _audio, 0, 96, 101, 57, true, new CancellationTokenSource());
 
-            Assert.Equal(_dir, Path.GetDirectoryName(output));
+            Assert.Equal(_dir.Path, Path.GetDirectoryName(output));
             Assert.StartsWith("Screen Recording ", Path.GetFileName(output));
             Assert.EndsWith(".mp4", output);
             var streams = Streams(output).Split('\n');
@@ -84,9 +84,9 @@ namespace BrariVo.Tests.UI
             cancelled.Cancel();
             Assert.Equal(string.Empty, await _builder.ToMp4(_video, null, 0, 96, 100, 56, false, cancelled));
 
-            var missing = Path.Combine(_dir, "missing.m4v");
+            var missing = Path.Combine(_dir.Path, "missing.m4v");
             Assert.Equal(string.Empty, await _builder.ToGif(false, missing, "Screen Recording", 5, 50, 28, null, null, 0, 96, false));
-            Assert.Empty(Directory.GetFiles(_dir, "*.gif"));
+            Assert.Empty(Directory.GetFiles(_dir.Path, "*.gif"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
+using BrariVo.Common.Win32;
 
 namespace BrariVo.UI.AppLogic.NotifyIconHelper
 {
@@ -48,9 +49,6 @@ namespace BrariVo.UI.AppLogic.NotifyIconHelper
 		[DllImport("shell32.dll")]
 		private static extern IntPtr SHAppBarMessage(uint message, ref APPBARDATA data);
 
-		[DllImport("user32.dll")]
-		private static extern bool GetWindowRect(IntPtr hwnd, out RECT rect);
-
 		/// <summary>
 		/// The taskbar's rectangle and the screen edge it sits on (ABE_LEFT, TOP, RIGHT, BOTTOM
 		/// are 0 to 3, the order of TaskBarAlignment).
@@ -68,8 +66,8 @@ namespace BrariVo.UI.AppLogic.NotifyIconHelper
 
 		public static Rect GetWindowSize(IntPtr hwnd)
 		{
-			GetWindowRect(hwnd, out RECT r);
-			return new Rect(r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top);
+			var r = NativeMethods.GetWindowRectangle(hwnd);
+			return new Rect(r.Left, r.Top, r.Width, r.Height);
 		}
 	}
 }
