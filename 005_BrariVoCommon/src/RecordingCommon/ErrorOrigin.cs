@@ -14,6 +14,6 @@ namespace BrariVo.Common.RecordingCommon
         Pause = Pausing,
         Finish = Finishing,
         Cancel = Cancelling,
-        PipMode
+        PipMode = InnerRecording
     }
 }

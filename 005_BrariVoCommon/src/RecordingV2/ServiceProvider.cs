@@ -3,7 +3,7 @@ using System.IO;
 
 namespace BrariVo.Common.RecordingV2
 {
-    static class ServiceProvider
+    public static class ServiceProvider
     {
         /// <summary>
         /// Whether the file is present in the program's folder.

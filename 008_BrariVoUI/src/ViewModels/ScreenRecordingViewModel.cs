@@ -622,8 +622,9 @@ namespace BrariVo.UI.ViewModels
         }
         private void InitializeRecorder()
         {
-            // FinishAndUpload and CancelAndClean cast back to the concrete type chosen here.
-            if (_settings.UseNewRecordingMethod)
+            // FinishAndUpload and CancelAndClean cast back to the concrete type chosen here. V3 calls
+            // into the native DXRecorder.dll, so it is made only when that file stands beside the exe.
+            if (_settings.UseNewRecordingMethod && ServiceProvider.FileExists("DXRecorder.dll"))
                 _recorder = new BrariVo.Common.RecordingV3.RecordingViewModel();
             else
                 _recorder = new BrariVo.Common.RecordingV2.RecordingViewModel(this, _settings);
@@ -810,7 +811,9 @@ namespace BrariVo.UI.ViewModels
             RecordingStopped?.Invoke(this, EventArgs.Empty);
             try
             {
-                if (_settings.UseNewRecordingMethod)
+                // Follows the recorder InitializeRecorder made, not the setting.
+                bool _newMethod = _recorder is BrariVo.Common.RecordingV3.RecordingViewModel;
+                if (_newMethod)
                     (_recorder as BrariVo.Common.RecordingV3.RecordingViewModel).StopRecording();
                 else
                     await (_recorder as BrariVo.Common.RecordingV2.RecordingViewModel).StopRecording();
@@ -851,7 +854,7 @@ namespace BrariVo.UI.ViewModels
                         // With the new recording method the stream is used as recorded and only
                         // given its drop file name; the old method muxes video and audio to MP4
                         // here.
-                        if (_settings.UseNewRecordingMethod)
+                        if (_newMethod)
                             _outputFile = await builder.SetDropFileName(_videoStreamFile);
                         else if (_includeAudio)
                             _outputFile = await builder.ToMp4(_videoStreamFile, _audioStreamFile, _args.ScreenInfo.Orientation,
@@ -961,7 +964,7 @@ namespace BrariVo.UI.ViewModels
                 if (IsRecording)
                     await CancelAndClean();
                 else
-                    base.OnCancel();
+                    OnCancel();
             }
             catch (Exception ex)
             {
@@ -994,7 +997,7 @@ namespace BrariVo.UI.ViewModels
                 if (_recorder.IncludeAudio && File.Exists(_audioStreamFile))
                     _storageManager.DeleteFile(_audioStreamFile);
                 _notify.NothingToDo();
-                base.OnCancel();
+                OnCancel();
             }
             catch (Exception ex)
             {
@@ -1081,11 +1084,13 @@ namespace BrariVo.UI.ViewModels
         }
         /// <summary>
         /// Every cancel and completion path ends by disposing, so an instance runs one recording at
-        /// most.
+        /// most. IsRecording is cleared first: the toolbar window refuses to close while its
+        /// toolbar shows a recording (RecordingToolbar.Window_Closing).
         /// </summary>
         public override void OnCancel()
         {
             _windowManager.EnableOverlay();
+            IsRecording = false;
             base.OnCancel();
             Dispose();
         }
