@@ -812,8 +812,8 @@ namespace BrariVo.UI.ViewModels
             try
             {
                 // Follows the recorder InitializeRecorder made, not the setting.
-                bool _newMethod = _recorder is BrariVo.Common.RecordingV3.RecordingViewModel;
-                if (_newMethod)
+                bool newMethod = _recorder is BrariVo.Common.RecordingV3.RecordingViewModel;
+                if (newMethod)
                     (_recorder as BrariVo.Common.RecordingV3.RecordingViewModel).StopRecording();
                 else
                     await (_recorder as BrariVo.Common.RecordingV2.RecordingViewModel).StopRecording();
@@ -854,7 +854,7 @@ namespace BrariVo.UI.ViewModels
                         // With the new recording method the stream is used as recorded and only
                         // given its drop file name; the old method muxes video and audio to MP4
                         // here.
-                        if (_newMethod)
+                        if (newMethod)
                             _outputFile = await builder.SetDropFileName(_videoStreamFile);
                         else if (_includeAudio)
                             _outputFile = await builder.ToMp4(_videoStreamFile, _audioStreamFile, _args.ScreenInfo.Orientation,
