@@ -131,6 +131,14 @@ namespace BrariVo.UI.Viewer.Views
         {
             var scroll = (ScrollViewer)sender; //your scrollpanel  
 
+            // Taken here, before ScrollViewer's own wheel handling: with Ctrl held the wheel zooms instead.
+            if (Keyboard.IsKeyDown(Key.LeftCtrl))
+            {
+                Board_MouseWheel(sender, e);
+                e.Handled = true;
+                return;
+            }
+
             // Wheel delta is used as a pixel offset, so one notch of 120 scrolls 120 units;
             // marking it handled stops the inner content from scrolling too.
             scroll.ScrollToVerticalOffset(scroll.VerticalOffset - e.Delta);
