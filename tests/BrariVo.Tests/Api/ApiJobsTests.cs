@@ -99,6 +99,18 @@ namespace BrariVo.Tests.Api
         }
 
         [Fact]
+        public async Task UploadsOneAfterAnother_EachReleaseTheirConnectionToTheUploadHost()
+        {
+            await _app.SignIn();
+            for (var i = 0; i < 3; i++)
+            {
+                var upload = Upload($"{i}.txt", new byte[] { (byte)i });
+                Assert.Same(upload, await Task.WhenAny(upload, Task.Delay(TimeSpan.FromSeconds(20))));
+                Assert.NotEqual(0, upload.Result.Data.Id);
+            }
+        }
+
+        [Fact]
         public async Task NoteAndBookmark_BecomeDrops_ListedNewestFirstByPage()
         {
             await _app.SignIn();

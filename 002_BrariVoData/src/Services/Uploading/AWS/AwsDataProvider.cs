@@ -236,10 +236,12 @@ namespace BrariVo.Data.Services.Uploading.AWS
                 if (response != null && response.StatusCode == HttpStatusCode.SeeOther)
                 {
                     var url = BuildFinalizationUrl(response, toReplace);
+                    response.Dispose();
                     var item = await _itemService.GetItemAsync(url);
                     return item;
                 }
                 // Any status other than 303 yields null instead of an item.
+                response?.Dispose();
                 return null;
             }
             catch (BrariVoBadRequestException)
