@@ -1,7 +1,8 @@
 // Stand-in for the product's REST API server, its S3-style upload host and its push host, on 127.0.0.1.
 // Answers the endpoints the 002 services call (sign-in with a Basic challenge, token, JWT exchange, drops,
 // uploads, comments, security, sharing, teams, plans, messages, support, accounts, SSO, v4 collections, push
-// configuration and channel auth) from the state it keeps in memory.
+// configuration and channel auth), the sign-in redirect ("mac") and the drop and search pages the client opens in
+// the browser, from the state it keeps in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -244,7 +245,14 @@ namespace ApiServer
             try
             {
                 lock (_gate)
-                    return Route(r);
+                {
+                    // A request that changes what the client reads as a user's account pushes "account-update".
+                    var before = _users.ToDictionary(u => u, AccountState);
+                    var resp = Route(r);
+                    foreach (var u in before.Keys.Where(u => AccountState(u) != before[u]))
+                        _push?.Publish(u.UserChannel, "account-update", AccountJson(u));
+                    return resp;
+                }
             }
             catch (Exception ex)
             {
@@ -279,6 +287,12 @@ namespace ApiServer
                 return FileContent(seg[1], false);
             if (seg.Length == 2 && seg[0] == "thumbnails" && r.Method == "GET")
                 return FileContent(seg[1], true);
+            if (p == "mac" && r.Method == "GET")
+                return SignInRedirect(r);
+            if (p == "redirect/search" && r.Method == "GET")
+                return SearchPage(r);
+            if (seg.Length == 1 && r.Method == "GET" && FindDrop(p) is Drop page)
+                return DropPage(r, page);
 
             var user = Authenticate(r, out var badPassword);
             if (user == null)
@@ -340,12 +354,8 @@ namespace ApiServer
                 return DeleteComment(user, seg[1], seg[3]);
             if (seg.Length == 3 && seg[0] == "items" && seg[2] == "share" && r.Method == "POST")
                 return Share(r, user, seg[1]);
-            if (seg.Length == 3 && seg[0] == "drops" && seg[2] == "favorite" && r.Method == "POST")
-                return Favorite(r, user, seg[1]);
             if (seg.Length == 4 && seg[0] == "v2" && seg[1] == "items" && seg[3] == "security")
                 return Security(r, user, seg[2]);
-            if (seg.Length == 3 && seg[0] == "v2" && seg[1] == "items" && r.Method == "GET")
-                return DropWithCollections(user, seg[2]);
             if (seg.Length >= 2 && seg[0] == "v4" && seg[1] == "collections")
                 return Collections(r, user, seg);
 
@@ -364,6 +374,25 @@ namespace ApiServer
                 ["channels"] = new JObject { ["items"] = user.ItemsChannel, ["user"] = user.UserChannel }
             }
         };
+
+        /// <summary>What the client reads as the account (account, plan, teams, action bar, achievements), as one text.</summary>
+        private string AccountState(User user) =>
+            new JArray(AccountJson(user), user.Plan.ToJson(), new JArray(TeamsOf(user).Select(t => t.ToJson(user.Id))), ActionBar(user),
+                Achievements(user)).ToString(Newtonsoft.Json.Formatting.None);
+
+        /// <summary>mac?token=…&amp;redirect_to=…: the browser's sign-in by the account's token; sets the session cookie
+        /// and redirects.</summary>
+        private ApiResponse SignInRedirect(ApiRequest r)
+        {
+            var user = _users.FirstOrDefault(u => u.Token == r.Query["token"]);
+            if (user == null)
+                return Challenge();
+            user.SessionId = user.SessionId ?? Guid.NewGuid().ToString("N");
+            var resp = ApiResponse.Empty(302);
+            resp.Headers["Set-Cookie"] = "_brarivo_session=" + user.SessionId + "; path=/";
+            resp.Headers["Location"] = r.Query["redirect_to"] ?? "/";
+            return resp;
+        }
 
         private IEnumerable<Team> TeamsOf(User user) => _teams.Where(t => t.Members.Contains(user.Id));
 
@@ -520,6 +549,31 @@ namespace ApiServer
             return ApiResponse.Json(new JObject { ["auth"] = _push.Sign(socketId, channel) });
         }
 
+        /// <summary>The drop as an API v3 collection of one item (links by rel, data by name), as drop-file-update sends it.</summary>
+        private JObject V3Json(Drop d)
+        {
+            var j = d.ToJson(BaseUrl);
+            JObject L(string rel, string name) => new JObject { ["rel"] = rel, ["href"] = j[name] };
+            JObject D(string name, JToken value) => new JObject { ["name"] = name, ["value"] = value };
+            return new JObject
+            {
+                ["collection"] = new JObject
+                {
+                    ["version"] = "1.0", ["href"] = j["href"],
+                    ["items"] = new JArray(new JObject
+                    {
+                        ["href"] = j["href"],
+                        ["links"] = new JArray(L("canonical", "url"), L("icon", "thumbnail_url"), L("embed", "content_url"),
+                            L("download", "download_url"), L("share", "share_url"), L("comments", "comments_url"), L("stats", "stats_url")),
+                        ["data"] = new JArray(D("id", d.Id), D("name", d.Name), D("favorite", j["favorite"]), D("private", d.Private),
+                            D("password_protected", j["password_protected"]), D("restricted", j["restricted"]), D("comments", d.Comments.Count),
+                            D("views", d.Views), D("created", j["created_at"]), D("updated", j["updated_at"]), D("expires", j["expires_at"]),
+                            D("expires_after_views", d.ExpiresAfterViews))
+                    })
+                }
+            };
+        }
+
         private void Publish(Drop d, string eventName)
         {
             var owner = _users.First(u => u.Id == d.OwnerId);
@@ -611,20 +665,6 @@ namespace ApiServer
             return ApiResponse.Error(405, "Method not allowed");
         }
 
-        private ApiResponse Favorite(ApiRequest r, User user, string slug)
-        {
-            var d = OwnDrop(user, slug);
-            if (d == null)
-                return ApiResponse.Error(404, "Not found");
-            var value = (string)Body(r)["favorite"];
-            if (value != "true" && value != "false")
-                return ApiResponse.Error(400, "favorite must be true or false");
-            d.Favorite = value == "true";
-            d.UpdatedAt = DateTime.UtcNow;
-            Publish(d, "update");
-            return ApiResponse.Json(d.ToJson(BaseUrl));
-        }
-
         private ApiResponse Share(ApiRequest r, User user, string slug)
         {
             var d = VisibleDrop(user, slug);
@@ -646,6 +686,43 @@ namespace ApiServer
             if (!thumbnail)
                 d.Views++;
             return new ApiResponse { Body = d.Content, ContentType = Drop.MimeOf(d.FileName) };
+        }
+
+        #endregion
+
+        #region Pages the client opens in the browser (plain HTML)
+
+        private static ApiResponse Page(string title, string body) => new ApiResponse
+        {
+            ContentType = "text/html; charset=utf-8",
+            Body = Encoding.UTF8.GetBytes("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" + HttpUtility.HtmlEncode(title)
+                + "</title></head>\n<body>\n" + body + "</body></html>\n")
+        };
+
+        private static string Link(string href, string text) =>
+            "<a href=\"" + HttpUtility.HtmlAttributeEncode(href) + "\">" + HttpUtility.HtmlEncode(text) + "</a>";
+
+        /// <summary>A drop's url: its name and a link to its file (a bookmark's to its address), for whom may see it.</summary>
+        private ApiResponse DropPage(ApiRequest r, Drop d)
+        {
+            var viewer = Authenticate(r, out _);
+            if (d.OwnerId != viewer?.Id && (d.Private || d.Expired))
+                return ApiResponse.Error(404, "Not found");
+            var file = d.FileName == null ? Link(d.RemoteUrl, d.RemoteUrl) : Link((string)d.ToJson(BaseUrl)["content_url"], d.FileName);
+            return Page(d.Name, "<h1>" + HttpUtility.HtmlEncode(d.Name) + "</h1>\n<p>" + file + "</p>\n");
+        }
+
+        /// <summary>redirect/search?token=…&amp;query=…: the user's drops whose name holds the text, each linked to its page.</summary>
+        private ApiResponse SearchPage(ApiRequest r)
+        {
+            var user = _users.FirstOrDefault(u => u.Token == r.Query["token"]) ?? Authenticate(r, out _);
+            if (user == null)
+                return Challenge();
+            var query = r.Query["query"] ?? "";
+            var found = _drops.Where(d => d.OwnerId == user.Id && d.DeletedAt == null && (d.Name ?? "").IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0)
+                .OrderByDescending(d => d.CreatedAt).ThenByDescending(d => d.Id);
+            return Page("Search: " + query, "<h1>Drops named like \"" + HttpUtility.HtmlEncode(query) + "\"</h1>\n<ul>\n"
+                + string.Concat(found.Select(d => "<li>" + Link(BaseUrl + d.Slug, d.Name ?? d.Slug) + "</li>\n")) + "</ul>\n");
         }
 
         #endregion
@@ -776,6 +853,7 @@ namespace ApiServer
             d.ItemType = Drop.TypeOf(upload.FileName);
             d.UploadSource = r.Query["upload_source"];
             Publish(d, r.Path == "annotations/s3" ? "update" : "create");
+            _push?.Publish(_users.First(u => u.Id == d.OwnerId).ItemsChannel, "drop-file-update", V3Json(d));
             return ApiResponse.Json(d.ToJson(BaseUrl));
         }
 
@@ -977,13 +1055,6 @@ namespace ApiServer
             var col = OwnCollection(user, seg[2]);
             if (col == null)
                 return ApiResponse.Error(404, "Not found");
-            if (seg.Length == 3 && r.Method == "GET")
-                return ApiResponse.Json(CollectionJson(col, user));
-            if (seg.Length == 3 && r.Method == "DELETE")
-            {
-                _collections.Remove(col);
-                return ApiResponse.Json(CollectionJson(col, user));
-            }
             if (seg.Length == 4 && seg[3] == "items" && (r.Method == "POST" || r.Method == "DELETE"))
             {
                 var drops = (body["slugs"] as JArray)?.Select(s => VisibleDrop(user, (string)s)).ToList();
@@ -1003,23 +1074,6 @@ namespace ApiServer
 
         private Collection OwnCollection(User user, string id) =>
             _collections.FirstOrDefault(c => c.Id.ToString() == id && c.OwnerId == user.Id);
-
-        private ApiResponse DropWithCollections(User user, string slug)
-        {
-            var d = VisibleDrop(user, slug);
-            if (d == null)
-                return ApiResponse.Error(404, "Not found");
-            var owner = _users.First(u => u.Id == d.OwnerId);
-            var json = d.ToJson(BaseUrl);
-            json["owner_id"] = d.OwnerId;
-            json["pending"] = false;
-            json["annotatable_type"] = d.IsImage;
-            json["pro_user"] = owner.Plan.IsPro;
-            json["free_user"] = !owner.Plan.IsPro;
-            json["collections"] = new JArray(_collections.Where(c => c.OwnerId == user.Id && c.DropIds.Contains(d.Id)).Select(c => c.Name));
-            json["user"] = new JObject { ["id"] = owner.Id, ["email"] = owner.Email };
-            return ApiResponse.Json(new JObject { ["item"] = json });
-        }
 
         #endregion
     }

@@ -1,6 +1,8 @@
 // Stand-in for the product's REST API server (with its upload and push hosts) as a program:
 //   mono ApiServer.exe [--port N] [--tls-port N] [--push-port N] [--user email:password[:plan[:team]]]... [--sso domain]...
-// Ports default to free ones; it prints its addresses and serves until stopped (Ctrl+C).
+//        [--message text]...
+// Ports default to free ones; each --message is a server message for every --user; it prints its addresses and
+// serves until stopped (Ctrl+C).
 using System;
 using System.Threading;
 
@@ -14,6 +16,7 @@ namespace ApiServer
             string cert = null;
             var users = new System.Collections.Generic.List<string>();
             var sso = new System.Collections.Generic.List<string>();
+            var messages = new System.Collections.Generic.List<string>();
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -24,8 +27,9 @@ namespace ApiServer
                     case "--cert": cert = args[i + 1]; break;
                     case "--user": users.Add(args[i + 1]); break;
                     case "--sso": sso.Add(args[i + 1]); break;
+                    case "--message": messages.Add(args[i + 1]); break;
                     default:
-                        Console.Error.WriteLine("usage: ApiServer.exe [--port N] [--tls-port N] [--push-port N] [--cert file.pfx] [--user email:password[:plan[:team]]]... [--sso domain]...");
+                        Console.Error.WriteLine("usage: ApiServer.exe [--port N] [--tls-port N] [--push-port N] [--cert file.pfx] [--user email:password[:plan[:team]]]... [--sso domain]... [--message text]...");
                         return 2;
                 }
             }
@@ -35,6 +39,8 @@ namespace ApiServer
             {
                 var p = u.Split(':');
                 server.AddUser(p[0], p[1], p.Length > 2 ? p[2] : "free", p.Length > 3 ? p[3] : null);
+                foreach (var m in messages)
+                    server.AddMessage(p[0], null, m);
             }
             foreach (var d in sso)
                 server.AddSsoDomain(d);

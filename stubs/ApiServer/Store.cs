@@ -78,7 +78,7 @@ namespace ApiServer
         public DateTime? DeletedAt, ExpiresAt;
         public int? ExpiresAfterViews;
         public int Views;
-        public bool Private, Favorite;
+        public bool Private;
         public string Security = "public";
         public List<string> SecurityUsers = new List<string>();
         public List<Comment> Comments = new List<Comment>();
@@ -130,7 +130,7 @@ namespace ApiServer
                 ["share_url"] = baseUrl + "items/" + Slug + "/share", ["comments_url"] = baseUrl + "items/" + Slug + "/comments",
                 ["created_at"] = CreatedAt.ToString("o"), ["updated_at"] = UpdatedAt.ToString("o"), ["deleted_at"] = DeletedAt?.ToString("o"),
                 ["expires_at"] = ExpiresAt?.ToString("o"), ["expires_after_views"] = ExpiresAfterViews,
-                ["private"] = Private, ["favorite"] = Favorite, ["restricted"] = Security != "public",
+                ["private"] = Private, ["favorite"] = false, ["restricted"] = Security != "public",
                 ["password_protected"] = Security == "password", ["item_type"] = ItemType,
                 ["mimetype"] = MimeOf(FileName), ["content_length"] = Content?.Length ?? 0,
                 ["comments_count"] = Comments.Count, ["view_counter"] = Views

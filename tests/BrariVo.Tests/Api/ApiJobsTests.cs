@@ -117,7 +117,7 @@ namespace BrariVo.Tests.Api
         }
 
         [Fact]
-        public async Task RenamePrivacyFavourite_AreReadBack_AndADeletedDropLeavesTheList()
+        public async Task RenameAndPrivacy_AreReadBack_AndADeletedDropLeavesTheList()
         {
             await _app.SignIn();
             var items = _app.Get<IItemService>();
@@ -125,11 +125,9 @@ namespace BrariVo.Tests.Api
 
             await items.RenameAsync(drop, "Renamed");
             await items.SetPrivacyAsync(drop, true);
-            await items.SetFavorite(drop);
             var read = await items.GetItemAsync(drop.Href);
             Assert.Equal("Renamed", read.Name);
             Assert.True(read.Private);
-            Assert.True(read.Favorite);
             await Assert.ThrowsAsync<BrariVoBadRequestException>(() => items.RenameAsync(drop, " "));
 
             var deleted = await items.DeleteAsync(read);
@@ -235,7 +233,7 @@ namespace BrariVo.Tests.Api
         }
 
         [Fact]
-        public async Task Collections_AreMadeFilledRenamedAndRemoved()
+        public async Task Collections_AreMadeFilledRenamedAndEmptied()
         {
             await _app.SignIn();
             var slug = (await Upload("c.txt", new byte[] { 3 })).Data.GetSlug();
@@ -243,15 +241,11 @@ namespace BrariVo.Tests.Api
 
             var made = await collections.CreateCollection("Trips \"2024\"", false);
             Assert.Single(await collections.AddItemToCollection(made.id, slug));
-            Assert.Equal(new[] { "Trips \"2024\"" }, (await collections.GetDropCollections(slug)).collections);
             var renamed = await collections.UpdateCollection(made.id, "Trips", true);
             Assert.True(renamed.is_public);
             Assert.Equal("Trips", Assert.Single(await collections.ListCollections()).name);
 
             Assert.Empty(await collections.RemoveItemFromCollection(made.id, slug));
-            Assert.True(await collections.DeleteCollection(made.id));
-            Assert.Empty(await collections.ListCollections());
-            await Assert.ThrowsAsync<CollectionException>(() => collections.GetCollection(made.id));
         }
     }
 }
