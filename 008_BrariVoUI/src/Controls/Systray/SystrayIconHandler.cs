@@ -18,10 +18,13 @@ namespace BrariVo.UI.Controls.Systray
     {
         // NotifyIcon.Text takes at most 63 characters.
         private const int MAX_TOOLTIP_LENGTH = 63;
+        // Milliseconds a balloon stays when the message gives no Timeout.
+        private const int BALLOON_TIMEOUT = 5000;
 
         private readonly NotifyIcon _notifyIcon;
         private readonly ISettingsProvider _settings;
         private readonly ScreenHelper _screenHelper = new ScreenHelper();
+        private readonly IDisposable _messageHandler;
 
         /// <summary>
         /// Physical pixels; null until the icon is clicked.
@@ -37,6 +40,19 @@ namespace BrariVo.UI.Controls.Systray
             _notifyIcon.MouseClick += NotifyIcon_MouseClick;
             UpdateToggleWindowHotKeyTooltip();
             _notifyIcon.Visible = true;
+            _messageHandler = UserMessage.RegisterHandler(ShowMessage);
+        }
+
+        /// <summary>
+        /// Every message NotificationService sends shows as a balloon tip on the icon. A balloon
+        /// needs text, so a message without any is not shown.
+        /// </summary>
+        private void ShowMessage(UserMessage message)
+        {
+            if (string.IsNullOrEmpty(message.Message))
+                return;
+
+            _notifyIcon.ShowBalloonTip(message.Timeout ?? BALLOON_TIMEOUT, message.Title, message.Message, message.Icon);
         }
 
         /// <summary>
@@ -75,6 +91,7 @@ namespace BrariVo.UI.Controls.Systray
 
         public void ForceDispose()
         {
+            _messageHandler.Dispose();
             _notifyIcon.Visible = false;
             _notifyIcon.Dispose();
         }
