@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace BrariVo.Common.ViewModel
@@ -75,6 +76,14 @@ namespace BrariVo.Common.ViewModel
         public bool HasErrors
         {
             get { return _validationErrors.Count > 0; }
+        }
+
+        /// <summary>
+        /// Every field's messages, one a line, for a view that shows them in one place.
+        /// </summary>
+        protected string ErrorsText()
+        {
+            return string.Join(System.Environment.NewLine, _validationErrors.Values.SelectMany(errors => errors));
         }
 
         protected void ClearErrors()

@@ -75,6 +75,12 @@ namespace BrariVo.UI.ViewModels
         /// </summary>
         private async void DoResetPasswordCommand()
         {
+            // A failed email check shows its messages in the error line and sends nothing.
+            bool isValid = await Validate();
+            ErrorMessage = ErrorsText();
+            if (!isValid)
+                return;
+
             try
             {
                 IsBusy = true;
@@ -101,8 +107,7 @@ namespace BrariVo.UI.ViewModels
         #endregion Reset password
 
         /// <summary>
-        /// The email checks record errors on the property but don't change the returned result,
-        /// which comes from the base validation alone.
+        /// False when the base or the email checks record an error.
         /// </summary>
         public override async Task<bool> Validate()
         {
@@ -122,7 +127,7 @@ namespace BrariVo.UI.ViewModels
                 }
             });
 
-            return isValid;
+            return isValid && !HasErrors;
         }
     }
 }

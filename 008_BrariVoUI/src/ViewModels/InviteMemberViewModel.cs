@@ -124,8 +124,7 @@ namespace BrariVo.UI.ViewModels
         #endregion MemberEmail
 
         /// <summary>
-        /// Adds email checks on top of the base result. The returned value is the base result only,
-        /// so email errors are reported through ValidateValue, not through the return value.
+        /// Adds email checks on top of the base result; false when either records an error.
         /// </summary>
         public async override Task<bool> Validate()
         {
@@ -149,7 +148,7 @@ namespace BrariVo.UI.ViewModels
                     err.Add("Incorrect format");
                 }
             });
-            return result;
+            return result && !HasErrors;
         }
 
         /// <summary>

@@ -160,8 +160,7 @@ namespace BrariVo.UI.ViewModels
 		#region AccountViewModelBase
 
 		/// <summary>
-		/// The base result is returned unchanged; the email and password checks below only record
-		/// field errors for display and do not affect the returned flag.
+		/// False when the base or the email and password checks below record an error.
 		/// </summary>
 		public async override Task<Boolean> Validate()
 		{
@@ -181,7 +180,7 @@ namespace BrariVo.UI.ViewModels
 				if (String.IsNullOrEmpty(this.Password)) errors.Add("Password cannot be empty");
 			});
 
-			return isValid;
+			return isValid && !HasErrors;
 		}
 
 		#endregion
@@ -213,6 +212,12 @@ namespace BrariVo.UI.ViewModels
 		/// </summary>
 		private async void DoLoginCommand()
 		{
+			// A failed field check shows its messages in the error line and sends nothing.
+			bool isValid = await Validate();
+			ErrorMessage = ErrorsText();
+			if (!isValid)
+				return;
+
 			try
 			{
 				BrariVoApplication.InvokeOnDispatcher(() =>
