@@ -2,7 +2,10 @@
 // tells the delegate whether it is newer than the running program. The feed address comes from
 // the SUFeedURL environment variable, else the SUFeedURL entry of the program's appSettings, read
 // at each check.
-// No update window is shown and nothing is installed.
+// As the library does, a found update that the delegate does not take is shown, and a check asked
+// for by hand (CheckForUpdates) also says when the program is up to date or the appcast could not
+// be read; the update window is a plain message box with the newer version and its download link.
+// Nothing is installed.
 using System;
 using System.Configuration;
 using System.Diagnostics;
@@ -69,22 +72,26 @@ namespace SparkleDotNET
                 _timer?.Dispose();
                 _timer = null;
                 if (_automaticallyChecksForUpdates && _updateCheckInterval > 0)
-                    _timer = new Timer(_ => Check(), null, TimeSpan.Zero, TimeSpan.FromSeconds(_updateCheckInterval));
+                    _timer = new Timer(_ => Check(false), null, TimeSpan.Zero, TimeSpan.FromSeconds(_updateCheckInterval));
             }
         }
 
-        /// <summary>Starts a check on the thread pool; the delegate hears the result.</summary>
+        /// <summary>The check the user asks for: on the thread pool; the delegate hears the result and the user sees it.</summary>
         public void CheckForUpdates()
         {
-            Task.Run(() => Check());
+            Task.Run(() => Check(true));
         }
 
-        private void Check()
+        private void Check(bool userInitiated)
         {
             var feed = FeedURL;
             var del = Delegate;
             if (feed == null || del == null)
+            {
+                if (userInitiated)
+                    Show("An error occurred in retrieving update information: no appcast feed is set.");
                 return;
+            }
             SUAppcast appcast;
             try
             {
@@ -94,6 +101,8 @@ namespace SparkleDotNET
             catch (Exception ex)
             {
                 Trace.WriteLine("SUUpdater: appcast " + feed + " could not be loaded: " + ex.Message);
+                if (userInitiated)
+                    Show("An error occurred in retrieving update information: " + ex.Message);
                 return;
             }
             del.UpdaterDidFinishLoadingAppcast(this, appcast);
@@ -104,15 +113,35 @@ namespace SparkleDotNET
                     (b, i) => b == null || comparator.CompareVersionToVersion(i.VersionString, b.VersionString) > 0 ? i : b);
 
             if (best != null && comparator.CompareVersionToVersion(best.VersionString, HostVersion()) > 0)
-                del.UpdaterDidFindValidUpdate(this, best);
+            {
+                // True means the delegate has taken the update over; else the updater shows it.
+                if (!del.UpdaterDidFindValidUpdate(this, best))
+                    Show("A new version of " + HostName() + " is available: " + best.VersionString + " (you have " + HostVersion() + ")."
+                        + System.Environment.NewLine + "Download it from " + best.FileURL);
+            }
             else
+            {
                 del.UpdaterDidNotFindUpdate(this);
+                if (userInitiated)
+                    Show("You're up to date! " + HostName() + " " + HostVersion() + " is currently the newest version available.");
+            }
+        }
+
+        private static void Show(string text)
+        {
+            System.Windows.Forms.MessageBox.Show(text, "Software Update");
         }
 
         private static string HostVersion()
         {
             var assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
             return assembly.GetName().Version.ToString();
+        }
+
+        private static string HostName()
+        {
+            var assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+            return assembly.GetName().Name;
         }
 
         /// <summary>Compares dotted versions part by part, numbers by value, other parts as text.</summary>
