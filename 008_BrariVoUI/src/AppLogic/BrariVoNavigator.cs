@@ -107,7 +107,8 @@ namespace BrariVo.UI.AppLogic
 
         /// <summary>
         /// Builds the sign-in redirect: with a token the result is hostname +
-        /// "mac?token=…&amp;redirect_to=" + the target, otherwise just the target.
+        /// "mac?token=…&amp;redirect_to=" + the target, otherwise just the target; a relative
+        /// target is first put under the hostname.
         /// </summary>
         public string AddTokenToUrl(string redirectUrl)
         {
@@ -121,9 +122,11 @@ namespace BrariVo.UI.AppLogic
                 source = new Uri(hostname + redirectUrl);
             }
 
-            // A relative Uri stays relative here, so "/login" is passed on as "/login" and not as
-            // a full address.
-            redirectUrl = source.ToString();
+            // A relative target such as "/login" goes under the API host, with or without a token
+            // (a leading "/" marks one too, since Mono reads it as a file path).
+            redirectUrl = !source.IsAbsoluteUri || redirectUrl.StartsWith("/")
+                ? new Uri(new Uri(hostname), redirectUrl).AbsoluteUri
+                : source.ToString();
             var token = GetToken();
 
             // A null session, a null account or a blank token all fall back to opening the bare
