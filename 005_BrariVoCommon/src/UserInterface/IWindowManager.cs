@@ -68,7 +68,7 @@ namespace BrariVo.Common.UserInterface
 
         void Support();
 
-        void Settings();
+        void Settings(int selectedTabIndex = 0);
 
         void InviteMember(BrariVoTeam team);
 

@@ -215,7 +215,9 @@ namespace BrariVo.UI.AppLogic
             view.DataContext = viewModel;
 
             window.WindowContent = view;
-            window.Owner = _flyout.Main;
+            // As in ShowWindow: only a flyout that has been shown can own the window.
+            if (_flyout.Main != null && _flyout.Main.IsLoaded)
+                window.Owner = _flyout.Main;
             window.ShowDialog();
         }
 
@@ -489,6 +491,7 @@ namespace BrariVo.UI.AppLogic
                     // Create and setup viewmodel
                     var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<OnboardingViewModel>();
                     onboardingWindow.DataContext = vm;
+                    onboardingWindow.Closed += OnboardingWindow_Closed;
                     onboardingWindow.Show();
 
                     vm.TrackOnboardingLaunched(automaticLaunch ? CampaignMedium.Desktop : CampaignMedium.Flyout);
@@ -508,9 +511,9 @@ namespace BrariVo.UI.AppLogic
         {
             try
             {
-                // A finish with no open window does nothing: the flyout is not shown and nothing
-                // is saved.
-                if (onboardingWindow == null)
+                // A finish with no onboarding in progress does nothing: the flyout is not shown and
+                // nothing is saved.
+                if (!IsOnboardingInProgress)
                     return;
                 CloseOnboardingWindow();
                 IsOnboardingInProgress = false;
@@ -534,8 +537,19 @@ namespace BrariVo.UI.AppLogic
             if (onboardingWindow == null)
                 return;
 
+            onboardingWindow.Closed -= OnboardingWindow_Closed;
             onboardingWindow.Close();
             onboardingWindow = null;
+        }
+
+        /// <summary>
+        /// Only a close by the window's title-bar X gets here (CloseOnboardingWindow unhooks this
+        /// first): the closed window is forgotten and onboarding ends as Skip ends it.
+        /// </summary>
+        private void OnboardingWindow_Closed(object sender, EventArgs e)
+        {
+            onboardingWindow = null;
+            ((OnboardingViewModel)((OnboardingWindow)sender).DataContext).SkipCommand.Execute(null);
         }
 
         #endregion Onboarding
@@ -811,11 +825,11 @@ namespace BrariVo.UI.AppLogic
 
         #region Settings
 
-        public void Settings()
+        public void Settings(int selectedTabIndex = 0)
         {
             try
             {
-                ShowWindow<SettingsView, SettingsViewModel>(null, null, null);
+                ShowWindow<SettingsView, SettingsViewModel>(vm => { vm.SelectedTabIndex = selectedTabIndex; return true; }, null, null);
             }
             catch (Exception ex)
             {

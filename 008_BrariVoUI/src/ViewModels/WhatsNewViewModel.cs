@@ -138,15 +138,13 @@ namespace BrariVo.UI.ViewModels
         }
 
         /// <summary>
-        /// The visited version is saved before the settings window opens. The tab index is set only
-        /// after Settings() has been called.
+        /// The visited version is saved before the settings window opens on tab 4.
         /// </summary>
         protected override async void OnComplete()
         {
             SaveVisited();
             
-            _windowManager.Settings();
-            ServiceLocator.Current.GetInstance<SettingsViewModel>().SelectedTabIndex = 4;
+            _windowManager.Settings(4);
             base.OnComplete();
         }
 
