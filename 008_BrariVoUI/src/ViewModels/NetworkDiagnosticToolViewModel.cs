@@ -122,7 +122,8 @@ namespace BrariVo.UI.ViewModels
                 {
                     String apiGetBrariVo = _constants.BrariVoApiProductionHost;
 
-                    this.CanResolveApiGetBrariVo = await CanResolveHost(apiGetBrariVo);
+                    // The host may carry a port (a BrariVoHost with one); DNS is asked for its name alone.
+                    this.CanResolveApiGetBrariVo = await CanResolveHost(new Uri("https://" + apiGetBrariVo).DnsSafeHost);
                     // Reachability is tried only when the name resolves, so an unresolved host
                     // leaves its reach flag false.
                     if (this.CanResolveApiGetBrariVo)

@@ -12,8 +12,8 @@ using System.Windows.Input;
 namespace BrariVo.UI.ViewModels
 {
 	/// <summary>
-	/// Screen where the user types an account name to sign in through SSO; the account name is used
-	/// to look up the provider URL.
+	/// Screen where the user types an email to sign in through SSO; the email is used to look up
+	/// the provider URL.
 	/// </summary>
 	public class SSOViewModel : AccountViewModelBase
 	{
