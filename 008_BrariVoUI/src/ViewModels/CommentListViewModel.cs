@@ -11,7 +11,8 @@ namespace BrariVo.UI.ViewModels
 {
 	/// <summary>
 	/// The comments of one drop: the first page loads when the view is ready, further pages when
-	/// the list is scrolled to its end, and a new comment is posted with the Comment button.
+	/// the list is scrolled to its end, a new comment is posted with the Comment button, and a
+	/// comment the user may delete is removed with its Delete button.
 	/// </summary>
 	public class CommentListViewModel : WindowViewModelBase
 	{
@@ -41,6 +42,9 @@ namespace BrariVo.UI.ViewModels
 		private const string CancelCommand_Property = "CancelCommand";
 		private WindowCommand _CancelCommand = null;
 
+		private const string DeleteCommentCommand_Property = "DeleteCommentCommand";
+		private ICommand _DeleteCommentCommand = null;
+
 		#endregion
 
 		public CommentListViewModel(ILogger logger, ICommentServiceWrapper commentService, INotificationService notify) : base(logger)
@@ -63,6 +67,7 @@ namespace BrariVo.UI.ViewModels
 			LoadMoreComments = new RelayCommand(DoLoadComments);
 			AddCommentCommand = new WindowCommand(DoAddCommentCommand, () => !IsBusy && !string.IsNullOrWhiteSpace(NewCommentBody)) { Title = "Comment", Type = ButtonType.Primary };
 			CancelCommand = new WindowCommand(OnCancel) { Title = "Close" };
+			DeleteCommentCommand = new RelayCommand<CommentItem>(DoDeleteCommentCommand, c => c != null && !IsBusy);
 			ButtonList.Add(AddCommentCommand);
 			ButtonList.Add(CancelCommand);
 		}
@@ -103,6 +108,12 @@ namespace BrariVo.UI.ViewModels
 		{
 			get { return _CancelCommand; }
 			set { Set(CancelCommand_Property, ref _CancelCommand, value); }
+		}
+
+		public ICommand DeleteCommentCommand
+		{
+			get { return _DeleteCommentCommand; }
+			set { Set(DeleteCommentCommand_Property, ref _DeleteCommentCommand, value); }
 		}
 
 		#endregion
@@ -155,6 +166,28 @@ namespace BrariVo.UI.ViewModels
 			{
 				_notify.ShowError("Error occurred", "Unable to add the comment");
 				_logger.Error("Unable to add comment", ex, true);
+			}
+			finally
+			{
+				IsBusy = false;
+			}
+		}
+
+		/// <summary>
+		/// Deletes the comment on the server, then takes it out of the list.
+		/// </summary>
+		private async void DoDeleteCommentCommand(CommentItem comment)
+		{
+			try
+			{
+				IsBusy = true;
+				await _commentService.DeleteCommentAsync(_drop, comment);
+				Comments.Remove(comment);
+			}
+			catch (Exception ex)
+			{
+				_notify.ShowError("Error occurred", "Unable to delete the comment");
+				_logger.Error("Unable to delete comment", ex, true);
 			}
 			finally
 			{
