@@ -42,6 +42,12 @@ namespace BrariVo.Common
 
 		public string PusherAppId => string.Empty;
 
+		/// <summary>
+		/// True when BrariVoPushHost names a push host: both push clients then take their host and key from
+		/// these constants, whatever UseBrarivoPusher says.
+		/// </summary>
+		public static bool HasPushHostSetting => Setting("BrariVoPushHost") != null;
+
 		public string PusherServiceHost => Setting("BrariVoPushHost")?.Split(':')[0] ?? "push.production.example";
 
 		public string BrariVoStagingPusherHost => Setting("BrariVoPushHost") ?? "push.staging.example";

@@ -1,3 +1,4 @@
+using BrariVo.Common;
 using BrariVo.Common.Communication;
 using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
@@ -121,10 +122,10 @@ namespace BrariVo.UI.Pusher
 
                     var pusherClientKey = config.ApiKey;
 
-                    // With UseBrarivoPusher, the host and key come from constants instead of the
-                    // configuration's ApiKey. Staging also forces DebugMode and picks the
+                    // With UseBrarivoPusher or a BrariVoPushHost setting, the host and key come from
+                    // constants instead of the configuration's ApiKey. Staging also forces DebugMode and picks the
                     // alternate host by flag. Without the flag the client's default host is used.
-                    if (_settings.UseBrarivoPusher)
+                    if (_settings.UseBrarivoPusher || AppConstants.HasPushHostSetting)
                     {
                         if (_settings.UseStagingEnvironment)
                         {

@@ -1,3 +1,4 @@
+using BrariVo.Common;
 using BrariVo.Common.Communication;
 using BrariVo.Common.Configuration;
 using BrariVo.Common.Environment;
@@ -84,9 +85,9 @@ namespace BrariVo.UI.Pusher
             options.Authenticator = authenticator;
             var settings = ServiceLocator.Current.GetInstance<ISettingsProvider>();
 
-            // Same host and key override as in PurePusherWrapper, except that these settings are
-            // resolved through the service locator.
-            if (settings.UseBrarivoPusher)
+            // Same host and key override as in PurePusherWrapper (with UseBrarivoPusher or a
+            // BrariVoPushHost setting), except that these settings are resolved through the service locator.
+            if (settings.UseBrarivoPusher || AppConstants.HasPushHostSetting)
             {
                 if (settings.UseStagingEnvironment)
                 {

@@ -15,8 +15,8 @@ using Xunit;
 namespace BrariVo.Tests.Api
 {
     /// <summary>
-    /// Live updates after sign-in, reached through settings only (BrariVoHost, BrariVoPushHost/Key, UseBrarivoPusher,
-    /// PushNotificationMethod "0"): DataSource.InitStreaming connects the PusherWrapper the locator gives over the
+    /// Live updates after sign-in, reached through settings only (BrariVoHost, BrariVoPushHost/Key, with UseBrarivoPusher
+    /// left off, PushNotificationMethod "0"): DataSource.InitStreaming connects the PusherWrapper the locator gives over the
     /// Pusher client stand-in, and drops made and deleted through the API arrive as added and removed drops.
     /// </summary>
     [Collection("ServiceLocator")]
@@ -31,7 +31,6 @@ namespace BrariVo.Tests.Api
         {
             await _app.SignIn();
             var settings = _app.Get<ISettingsProvider>();
-            settings.UseBrarivoPusher = true;
             settings.PushNotificationMethod = 0;
             settings.IsPlaySoundsEnabled = false;
             var source = (DataSource)_app.Get<IDataSource>();
