@@ -552,7 +552,7 @@ namespace BrariVo.Common.Configuration
 
         /// <summary>
         /// No range is enforced here. UseNewRecordingMethod rescales this value by a factor of 3
-        /// whenever it is set.
+        /// whenever it changes.
         /// </summary>
         [JsonProperty("Fps")]
         public int RecordingFPS { get; set; }
@@ -614,12 +614,10 @@ namespace BrariVo.Common.Configuration
         public RecordingMode DefaultRecordingMode { get; set; }
 
         /// <summary>
-        /// Setting this also changes RecordingFPS. Turning it on triples any rate of 20 or below,
+        /// Changing this also changes RecordingFPS. Turning it on triples any rate of 20 or below,
         /// and turning it off divides any rate above 20 by 3 using integer division. For example,
-        /// on turns 20 into 60, off turns 60 into 20, and off turns 25 into 8. The setter runs on
-        /// every assignment, including during deserialization, so the result depends on the frame
-        /// rate already set at that moment. Assigning the same value twice can scale the rate
-        /// twice; for example, on twice turns 7 into 21 and then leaves it at 21.
+        /// on turns 20 into 60, off turns 60 into 20, and off turns 25 into 8. Assigning the value
+        /// it already has, as reading the settings file does, leaves the rate as it is.
         /// </summary>
         [JsonProperty("RecV3")]
         public bool UseNewRecordingMethod
@@ -627,6 +625,8 @@ namespace BrariVo.Common.Configuration
             get { return _useNewRecording; }
             set
             {
+                if (_useNewRecording == value)
+                    return;
                 _useNewRecording = value;
                 if (value)
                 {

@@ -232,10 +232,12 @@ namespace BrariVo.Common.UserInterface
 
         /// <summary>
         /// Always replaces Session, so SessionStarted fires even for a null account.
-        /// DiscountMessages is copied only when there is an account.
+        /// DiscountMessages is copied only when there is an account. The account's e-mail is
+        /// kept as the user name, which is empty without an account.
         /// </summary>
         private BrariVoSession CreateSession(BrariVoUser account)
         {
+            _settings.Username = account?.Email ?? string.Empty;
             var session = new BrariVoSession();
             session.Account = account;
             Session = session;
@@ -257,6 +259,7 @@ namespace BrariVo.Common.UserInterface
             {
                 Session.Account = null;
             }
+            _settings.Username = string.Empty;
             OnUserSignedOut();
             OnSessionClosed();
         }

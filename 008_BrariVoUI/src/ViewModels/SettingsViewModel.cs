@@ -2080,6 +2080,16 @@ namespace BrariVo.UI.ViewModels
 				}
 			}
 
+			if (IsPinToTaskbarEnabled != _settings.PinToTaskbar)
+			{
+				// Pinning goes through the shell, which may fail; as at the first start, that
+				// failure does not stop the save.
+				_settings.PinToTaskbar = IsPinToTaskbarEnabled;
+				var pinToTaskbar = ServiceLocator.Current.GetInstance<IPinToTaskbar>();
+				var pin = IsPinToTaskbarEnabled;
+				Task.Run(() => pinToTaskbar.PinToTaskbar(pin));
+			}
+
 			_settings.IsAutoScreenshotUploadEnabled = IsAutoScreenshotUploadEnabled;
 			_settings.Log = IsLogEnabled;
 			_windowManager.IsSendLogVisible = IsLogEnabled;

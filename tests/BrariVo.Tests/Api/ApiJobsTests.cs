@@ -62,9 +62,15 @@ namespace BrariVo.Tests.Api
             Assert.Equal(user.Token, settings.AuthToken);
             Assert.Equal(user.JWTToken, settings.JWTToken);
             Assert.Equal(3, user.JWTToken.Split('.').Length);
+            Assert.Equal(ApiApp.Email, settings.Username);
 
             // The next start signs in again with the stored token.
+            settings.Username = string.Empty;
             Assert.Equal(user.ID, (await sessions.RestoreSession()).Account.ID);
+            Assert.Equal(ApiApp.Email, settings.Username);
+
+            await sessions.CloseSession();
+            Assert.Equal(string.Empty, settings.Username);
         }
 
         [Fact]

@@ -51,6 +51,24 @@ namespace BrariVo.Tests.Common
         }
 
         [Fact]
+        public async Task SavedFrameRateIsReadBack_AndTriplesOnlyWhenTheNewMethodIsSwitchedOn()
+        {
+            var settings = await TestApp.LoadSettings();
+            settings.UseNewRecordingMethod = true;
+            settings.RecordingFPS = 15;
+            await settings.SaveAsync();
+
+            var reloaded = await TestApp.LoadSettings();
+            // The drop list writes the method back at each start.
+            reloaded.UseNewRecordingMethod = reloaded.UseNewRecordingMethod;
+            Assert.Equal(15, reloaded.RecordingFPS);
+
+            reloaded.UseNewRecordingMethod = false;
+            reloaded.UseNewRecordingMethod = true;
+            Assert.Equal(45, reloaded.RecordingFPS);
+        }
+
+        [Fact]
         public async Task UnreadableSettingsFileGivesDefaults()
         {
             Directory.CreateDirectory(Path.Combine(_home.Path, "BrariVo"));
