@@ -43,6 +43,8 @@ namespace BrariVo.UI.Viewer.Views
             ApplyScale(ViewModel.Scale.Current);
             DrawingBoard.Context =
                 new AnnotatingContext(ViewModel.DIContainer, ShapeContainer, DrawingBoard, MainImage,ViewModel.Scale, ViewModel.StyleService);
+            // The dimming overlay is shown only while its service is visible.
+            Overlay.DataContext = DrawingBoard.Context.Overlay;
         }
 
 	    /// <summary>

@@ -711,9 +711,9 @@ namespace BrariVo.UI.ViewModels
                 {
                     try
                     {
-                        // The bitmap payload is cast to System.Drawing.Image; a payload of another
-                        // type throws InvalidCastException, which lands in the generic catch.
-                        Image image = (Image)e.Data.GetData(DataFormats.Bitmap);
+                        // The picture is asked for as a System.Drawing.Bitmap, which WPF converts
+                        // the bitmap payload to.
+                        Image image = (Image)e.Data.GetData(typeof(System.Drawing.Bitmap));
 
                         await dropCreator.UploadImage(image, BrariVo.Data.Model.UploadSource.ClipboardEntry);
                     }

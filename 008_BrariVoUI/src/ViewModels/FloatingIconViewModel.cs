@@ -73,7 +73,7 @@ namespace BrariVo.UI.ViewModels
                 // others are ignored.
                 if (e.Data.GetDataPresent(System.Windows.DataFormats.Bitmap))
                 {
-                    Image img = (Image)e.Data.GetData(System.Windows.DataFormats.Bitmap);
+                    Image img = (Image)e.Data.GetData(typeof(System.Drawing.Bitmap));
                     _dropCreator.UploadImage(img, Data.Model.UploadSource.DragDrop);
                 }
                 else if (e.Data.GetDataPresent(System.Windows.DataFormats.Text))
