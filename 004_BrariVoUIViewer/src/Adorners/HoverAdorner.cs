@@ -39,12 +39,12 @@ namespace BrariVo.UI.Viewer.Adorners
             var parent = (FrameworkElement)this.AdornedElement;
             double scale = _scale.Current;
             double scaledMargin = (2 / scale);
-            // 2/scale is never 0 for a finite scale, so scaledMargin always ends up equal to
-            // scale.
-            scaledMargin = (scaledMargin == 0) ? .1 : scale;
+            // 2/scale is never 0 for a finite scale, so scaledMargin always keeps the value
+            // 2/scale.
+            scaledMargin = (scaledMargin == 0) ? .1 : scaledMargin;
 
             // Offsets are multiplied by scale because the rectangle is later shrunk by 1/scale. At
-            // scale 2 and width 100, the width is (100+4)·2=208, drawn as 104, which is 2 units
+            // scale 2 and width 100, the width is (100+2)·2=204, drawn as 102, which is 1 unit
             // past each side.
             _rectangle.Arrange(new Rect((scaledMargin * -1) * scale, (scaledMargin * -1) * scale, (parent.ActualWidth + scaledMargin * 2) * scale, (parent.ActualHeight + scaledMargin * 2) * scale));
 
