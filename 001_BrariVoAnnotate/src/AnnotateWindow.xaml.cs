@@ -168,6 +168,7 @@ namespace BrariVo.Annotate
                         // The window stays open, so the flag is cleared and the next close attempt
                         // asks again.
                         _isClosing = false;
+                        Keyboard.AddKeyUpHandler(this, annotate.ViewModel.WindowKeyUp);
                     }
                     else if (result == MessageBoxResult.Yes)
                     {
