@@ -49,11 +49,33 @@ namespace BrariVo.Annotate.Controls
         private List<ShapeBox> _hitTestResult = new List<ShapeBox>();
         private ShapeBox _lastMouseOver;
 
+        private static readonly List<WeakReference<DrawingBoard>> _boards = new List<WeakReference<DrawingBoard>>();
+
+        static DrawingBoard()
+        {
+            EventManager.RegisterClassHandler(typeof(ShapeBox), ShapeBox.ClickEvent, new MouseButtonEventHandler(OnAnyShapeClicked));
+        }
+
+        private static void OnAnyShapeClicked(object sender, MouseButtonEventArgs e)
+        {
+            var element = sender as UIElement;
+            DrawingBoard board;
+            _boards.RemoveAll(x => !x.TryGetTarget(out board));
+            foreach (var reference in _boards.ToList())
+            {
+                if (element != null && reference.TryGetTarget(out board) &&
+                    ((board.ShapeContainer != null && board.ShapeContainer.Children.Contains(element)) || board.Children.Contains(element)))
+                {
+                    board.OnShapeClicked(sender, e);
+                }
+            }
+        }
+
         public DrawingBoard()
         {
-            // Registered as a class handler, so a click on any ShapeBox in the application reaches
-            // this instance. Each DrawingBoard constructed adds one more registration.
-            EventManager.RegisterClassHandler(typeof(ShapeBox), ShapeBox.ClickEvent, new MouseButtonEventHandler(OnShapeClicked));
+            // A single class handler is registered for all boards; a click on a ShapeBox reaches
+            // the board that holds that shape.
+            _boards.Add(new WeakReference<DrawingBoard>(this));
             // DraggableLayer reads drag gestures from this board itself.
             EventSource = this;
         }
