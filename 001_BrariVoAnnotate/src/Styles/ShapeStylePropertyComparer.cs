@@ -14,12 +14,12 @@ namespace BrariVo.Annotate.Styles
         }
 
         /// <summary>
-        /// Hashes the instance rather than its Property, so two separate entries for one property
-        /// usually land in different buckets and set operations do not match them.
+        /// Hashes the Property, so two separate entries for one property
+        /// land in the same bucket and set operations match them.
         /// </summary>
         public int GetHashCode(ShapeStyleProperty obj)
         {
-            return obj.GetHashCode();
+            return obj.Property.GetHashCode();
         }
     }
 }
