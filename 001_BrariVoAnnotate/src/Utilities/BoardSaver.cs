@@ -27,6 +27,7 @@ namespace BrariVo.Annotate.Utilities
             imageParent.Children.Remove(context.MainImage);
 
             var oldTransform = context.Container.LayoutTransform;
+            var oldScale = context.Scale.Current;
             // Zoom is cleared and the scale set to 1 so the render covers the real size rather
             // than the zoomed view.
             context.Container.LayoutTransform = null;
@@ -47,6 +48,7 @@ namespace BrariVo.Annotate.Utilities
             // Puts the image back at index 0 of its original grid and restores the zoom transform.
             imageParent.Children.Insert(0, context.MainImage);
 
+            context.Scale.Current = oldScale;
             context.Container.LayoutTransform = oldTransform;
             return BitmapFromSource(bitmap);
         }
