@@ -1579,6 +1579,7 @@ namespace BrariVo.Annotate.ViewModels
             base.CreateCommands();
 
             InitializeImage = new RelayCommand<object>(DoInitializeImage);
+            SaveCommand = new RelayCommand(DoSaveCommand, CanExecuteSaveCommand);
             SetFavoriteCommand = new RelayCommand<bool>(DoSetFavoriteCommand, CanExecuteSetFavoriteCommand);
             SaveBeforeContinueCommand = new RelayCommand(DoSaveBeforeContinueCommand);
             SaveAsNewDropCommand = new RelayCommand(DoSaveAsNewDropCommand, CanExecuteSaveAsNewDropCommand);
@@ -1838,7 +1839,14 @@ namespace BrariVo.Annotate.ViewModels
 
             var slug = DropItem.Data.GetSlug();
 
-            EnsureToken();
+            if (string.IsNullOrEmpty(_sessionManager.Session.Account.GraphQLToken))
+            {
+                await _collectionManager.GetToken(_sessionManager.Session.Account.Token);
+            }
+            else
+            {
+                _collectionManager.GraphicQLToken = _sessionManager.Session.Account.GraphQLToken;
+            }
 
             // Existing collections are renamed before their membership changes. Rows without a
             // change cause no call.
