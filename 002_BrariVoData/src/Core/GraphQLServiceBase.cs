@@ -167,13 +167,12 @@ namespace BrariVo.Data.Core
             #region GraphQL Query
             var client = GetClient();
             var request = new RestRequest(Method.POST);
-            // The body is sent with parameter name "undefined" and no content-type or
-            // authorization header.
-            request.AddParameter("undefined", "{\"query\":\"mutation JWT {  exchangeJwt (token: \\\""+ EscapeGraphQLString(token) +"\\\") { payload } }\",\"operationName\":\"JWT\"}", ParameterType.RequestBody);
+            // The body is sent as JSON, with no authorization header.
+            request.AddParameter("application/json", "{\"query\":\"mutation JWT {  exchangeJwt (token: \\\""+ EscapeGraphQLString(token) +"\\\") { payload } }\",\"operationName\":\"JWT\"}", ParameterType.RequestBody);
             #endregion
 
             var response = await ExecuteAsync<TokenRequest>(client, request);
-            if (response != null)
+            if (response?.data?.exchangeJwt != null)
             {
                 // The token stays set on this instance and is used by AddHeaders in derived
                 // services.
