@@ -30,11 +30,10 @@ namespace BrariVo.Data.Core
             string query = "mutation JWT {  exchangeJwt (token: " + JsonConvert.ToString(token ?? string.Empty) + ") { payload } }";
             string body = JsonConvert.SerializeObject(new { query = query, operationName = "JWT" });
             // RestSharp treats a RequestBody parameter's name as the content type.
-            request.AddParameter("undefined", body, ParameterType.RequestBody);
+            request.AddParameter("application/json", body, ParameterType.RequestBody);
             TokenRequest JWTReq = await base.ExecuteAsync<TokenRequest>(client, request);
-            // A null result keeps the previous JWTToken; a missing data or exchangeJwt node throws
-            // NullReferenceException.
-            if (JWTReq != null)
+            // A null result or a missing data or exchangeJwt node keeps the previous JWTToken.
+            if (JWTReq?.data?.exchangeJwt != null)
             {
                 JWTToken = JWTReq.data.exchangeJwt.payload;
             }
