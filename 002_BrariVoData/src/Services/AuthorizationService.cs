@@ -164,7 +164,9 @@ namespace BrariVo.Data.Services
             var results = await ExecuteAsync<List<BrariVoMessageContainer>>(client, "messages/limits");
             var numLimitMessages = results.Count;
             // Next's upper bound is exclusive, so the index is in 0..Count-1. An empty list gives
-            // index 0 and throws ArgumentOutOfRangeException.
+            // no message.
+            if (numLimitMessages == 0)
+                return null;
             var limitMessageIndex = _r.Next(0, numLimitMessages);
             return results[limitMessageIndex];
         }
