@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ZalbeVo
@@ -48,8 +49,8 @@ namespace ZalbeVo
         }
 
         /// <summary>
-        /// A missing "created_at" gives DateTime.MinValue. Otherwise DateTime.Parse throws on text
-        /// it cannot read.
+        /// A missing "created_at" gives DateTime.MinValue. Numeric text is read as a Unix timestamp
+        /// in seconds; otherwise DateTime.Parse throws on text it cannot read.
         /// </summary>
         [OnDeserialized()]
         private void OnDeserializing(StreamingContext context)
@@ -60,7 +61,15 @@ namespace ZalbeVo
             }
             else
             {
-                CreatedAt = DateTime.Parse(_CreatedAt);
+                double unixSeconds;
+                if (double.TryParse(_CreatedAt, NumberStyles.Float, CultureInfo.InvariantCulture, out unixSeconds))
+                {
+                    CreatedAt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(unixSeconds).ToLocalTime();
+                }
+                else
+                {
+                    CreatedAt = DateTime.Parse(_CreatedAt);
+                }
             }
         }
     }
