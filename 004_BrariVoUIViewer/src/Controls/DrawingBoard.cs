@@ -45,16 +45,35 @@ namespace BrariVo.UI.Viewer.Controls
         private ShapeBox _box;
         private ShapeBox _lastMouseOver;
         private readonly List<ShapeBox> _hitTestResult = new List<ShapeBox>();
+        private static readonly List<WeakReference<DrawingBoard>> _boards = new List<WeakReference<DrawingBoard>>();
 
         // constructors
+        static DrawingBoard()
+        {
+            // A class handler fires for every ShapeBox click in the application, and it is passed
+            // on to the board that holds the clicked shape.
+            EventManager.RegisterClassHandler(typeof(ShapeBox), ShapeBox.ClickEvent,
+                new MouseButtonEventHandler(OnAnyShapeClicked));
+        }
+
         public DrawingBoard()
         {
-            // A class handler fires for every ShapeBox click in the application, and the delegate
-            // is bound to this board instance.
-            EventManager.RegisterClassHandler(typeof(ShapeBox), ShapeBox.ClickEvent,
-                new MouseButtonEventHandler(OnShapeClicked));
+            _boards.Add(new WeakReference<DrawingBoard>(this));
 
             this.EventSource = this;
+        }
+
+        private static void OnAnyShapeClicked(object sender, MouseButtonEventArgs e)
+        {
+            _boards.RemoveAll(x => !x.TryGetTarget(out _));
+            foreach (var reference in _boards.ToList())
+            {
+                if (reference.TryGetTarget(out var board) && sender is UIElement shape &&
+                    (board.Children.Contains(shape) || board.ShapeContainer?.Children.Contains(shape) == true))
+                {
+                    board.OnShapeClicked(sender, e);
+                }
+            }
         }
 
         // properties
