@@ -198,8 +198,8 @@ namespace BrariVo.UI.Viewer
         {
 	        if (viewModel.Content == Models.ContentType.Image)
 	        {
-                // The key handler is removed before any prompt, so if the user cancels the close
-                // the tool shortcut keys stay unhooked for this window.
+                // The key handler is removed before any prompt, and attached again if the user
+                // cancels the close.
                 Keyboard.RemoveKeyUpHandler(this,annotate.ViewModel.WindowKeyUp);
                 if(_isClosing)
                 {
@@ -223,6 +223,7 @@ namespace BrariVo.UI.Viewer
 				        // close attempt show the prompt again.
 				        e.Cancel = true;
                         _isClosing = false;
+                        Keyboard.AddKeyUpHandler(this, annotate.ViewModel.WindowKeyUp);
 			        }
 			        else
 			        {
