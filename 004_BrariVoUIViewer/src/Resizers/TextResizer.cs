@@ -12,8 +12,8 @@ namespace BrariVo.UI.Viewer.Resizers
         }
 
         /// <summary>
-        /// Grows the font by a tenth of the drag distance per delta, then resizes the box as a
-        /// rectangle; a 30 by 40 move adds 5.
+        /// Grows (or, when dragged inward, shrinks) the font by a tenth of the drag distance per delta,
+        /// then resizes the box as a rectangle; a 30 by 40 move adds 5.
         /// </summary>
         protected override void BottomRight_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
@@ -21,7 +21,9 @@ namespace BrariVo.UI.Viewer.Resizers
             Element.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
 
             var p = TranslatePointToParent(Element.DesiredSize.Width, Element.DesiredSize.Height, e.HorizontalChange, e.VerticalChange);
-            ((TextShape)Element)._output.FontSize += v.Length/10;
+            var fontSize = ((TextShape)Element)._output.FontSize + Math.Sign(e.HorizontalChange + e.VerticalChange) * v.Length/10;
+            if (fontSize > 0)
+                ((TextShape)Element)._output.FontSize = fontSize;
 
             base.BottomRight_DragDelta(sender, e);
         }
