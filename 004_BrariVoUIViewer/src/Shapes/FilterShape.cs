@@ -59,17 +59,16 @@ namespace BrariVo.UI.Viewer.Shapes
             ptCropStartPoint = ToMainImageCoords(ptCropStartPoint);
 
             var imageBounds = new Rect(0f, 0f, Context.MainImage.Source.Width, Context.MainImage.Source.Height);
+            // Size is divided by the zoom scale to get image units before clipping and pixel conversion.
+            var imageArea = new Rect(area.Value.X, area.Value.Y, area.Value.Width / _scale.Current, area.Value.Height / _scale.Current);
             // An empty result means the drag missed the image, so the shape is dropped.
-            var cropRect = GetCropArea(ptCropStartPoint, area.Value, imageBounds.Width, imageBounds.Height);
+            var cropRect = GetCropArea(ptCropStartPoint, imageArea, imageBounds.Width, imageBounds.Height);
             if (cropRect.Equals(Rect.Empty))
             {
                 Discard();
                 return;
             }
 
-            // Size is divided by the zoom scale to get image units before pixel conversion.
-            cropRect.Width = cropRect.Width / _scale.Current;
-            cropRect.Height = cropRect.Height / _scale.Current;
                 
             // X and Y use separate DPI, so non-square DPI still maps correctly.
             cropRect.X = ToDpiXDependent(cropRect.X);
