@@ -154,7 +154,7 @@ public class TextShape : RectangleShapeBase
             // 300-wide box around 150-wide text gives 72.
             var ratio = _output.FontSize * ViewBoxExtensions.GetScaleFactor(_viewBox);
 
-            if (double.IsNaN(ratio) || ratio <= 0)
+            if (double.IsNaN(ratio) || double.IsInfinity(ratio) || ratio <= 0)
             {
                 ratio = _output.FontSize;
             }
