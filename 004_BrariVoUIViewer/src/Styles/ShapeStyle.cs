@@ -28,8 +28,13 @@ namespace BrariVo.UI.Viewer.Styles
         /// <param name="value">The new value for this styling property</param>
         public ShapeStyleProperty AddOrReplace(string label, DependencyProperty property, object value = null)
         {
-            // Despite the name, nothing is replaced: each call appends, so a second call for the
-            // same property adds a duplicate and the indexer returns the first one.
+            // An existing entry for the same property is removed before the new one is appended.
+            var existing = this[property];
+            if (existing != null)
+            {
+                existing.ValueChanged -= ShapeProperty_ValueChanged;
+                Remove(existing);
+            }
             value = value ?? property.DefaultMetadata.DefaultValue; // if value is null, use the property's default value
             return Add(label, property, value);
         }

@@ -29,15 +29,15 @@ namespace BrariVo.Tests.Viewer
         }
 
         [Fact]
-        public void AddOrReplace_TakesThePropertyDefault_AndTheIndexerFindsTheFirstEntry()
+        public void AddOrReplace_TakesThePropertyDefault_AndReplacesAnEarlierEntry()
         {
             var style = new ShapeStyle();
-            style.AddOrReplace("Width", Probe.Width);
+            Assert.Equal(7.0, style.AddOrReplace("Width", Probe.Width).Value);
             style.AddOrReplace("Width again", Probe.Width, 3.0);
 
-            Assert.Equal(2, style.Properties.Count());
-            Assert.Equal(7.0, style[Probe.Width].Value);
-            Assert.Equal("Width", style[Probe.Width].Label);
+            Assert.Single(style.Properties);
+            Assert.Equal(3.0, style[Probe.Width].Value);
+            Assert.Equal("Width again", style[Probe.Width].Label);
             Assert.Null(style[Probe.Color]);
         }
 
