@@ -18,15 +18,16 @@ namespace BrariVo.UI.Viewer.Styles
             set { Set(() => IsChanged, ref _IsChanged, value); }
         }
         /// <summary>
-        /// Copies from this instance, not from the argument, and leaves Label, IsVisible and
+        /// Copies Property, Value and Label from the argument, and leaves IsVisible and
         /// IsChanged at their defaults.
         /// </summary>
         public virtual ShapeStyleEditable Copy(ShapeStyleProperty copyFrom)
         {
             return new ShapeStyleEditable()
             {
-                Property = this.Property,
-                Value = this.Value
+                Property = copyFrom.Property,
+                Value = copyFrom.Value,
+                Label = copyFrom.Label
             };
         }
     }
