@@ -23,8 +23,8 @@ namespace BrariVo.UI.Viewer.Utilities.Converters
                 return doubleValue;
             }
 
-            // A string parameter from XAML is parsed with the current culture.
-            var doubleParameter = System.Convert.ToDouble(parameter);
+            // A string parameter from XAML is parsed with the invariant culture.
+            var doubleParameter = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
 
             return doubleValue*doubleParameter;
         }
