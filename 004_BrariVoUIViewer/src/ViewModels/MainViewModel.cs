@@ -1659,7 +1659,7 @@ namespace BrariVo.UI.Viewer.ViewModels
             try
             {
                 this.IsProccesingCollections = true;
-                this.EnsureToken();
+                await this.EnsureToken();
 
                 if (!String.IsNullOrEmpty(DropItem.Data.GetSlug()))
                 {
@@ -1701,7 +1701,7 @@ namespace BrariVo.UI.Viewer.ViewModels
         /// Uses the account's stored JWT when there is one. Otherwise it asks the collections
         /// service to obtain one using the account token.
         /// </summary>
-        private async void EnsureToken()
+        private async Task EnsureToken()
         {
             if (String.IsNullOrEmpty(this._sessionManager.Session.Account.JWTToken))
             {
@@ -1800,7 +1800,7 @@ namespace BrariVo.UI.Viewer.ViewModels
             this.IsProccesingCollections = true;
             Collection<bool> results = new Collection<bool>();
             var slug = this.DropItem.Data.GetSlug();
-            this.EnsureToken();
+            await this.EnsureToken();
 
             foreach (EditBrariVoCollection item in this.ItemCollections)
             {
@@ -2301,7 +2301,10 @@ namespace BrariVo.UI.Viewer.ViewModels
                 var result = await this._dropCreator.UploadImage(image, UploadSource.Content, this.DropItem, this.DropName + ".png");
 
                 if (result == null)
+                {
+                    this.IsBusy = false;
                     return;
+                }
 
                 await this.ReplaceDropItem(result);
 
