@@ -74,7 +74,12 @@ namespace BrariVo.UI.Viewer.ViewModels
             {
                 // Only selections made through the UI pass through here and are tracked as
                 // toolstrip changes. Keyboard selections are tracked in HandleKeyUp.
-                if (SelectedTool != value)
+                if (value == null)
+                {
+                    // A cleared UI selection keeps the current tool and pushes it back to the selector.
+                    RaisePropertyChanged(SelectedToolFromUI_Property);
+                }
+                else if (SelectedTool != value)
                 {
                     SelectedTool = value;
                     TrackToolChanged(SelectedTool);
