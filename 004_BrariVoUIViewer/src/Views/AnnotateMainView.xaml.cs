@@ -358,7 +358,8 @@ namespace BrariVo.UI.Viewer.Views
         }
 
         /// <summary>
-        /// Renders the image to the temp folder as DropName plus ".png", replacing any file of that
+        /// Renders the image to the temp folder as DropName (characters not allowed in file names
+        /// become '_') plus ".png", replacing any file of that
         /// name. For example, DropName "Shot 1" gives "%TEMP%\Shot 1.png". The drag starts only if
         /// the file exists.
         /// </summary>
@@ -367,7 +368,7 @@ namespace BrariVo.UI.Viewer.Views
             if (this.ViewModel.DrawingBoardVM.MainImage != null)
             {
                 string tempPath = Path.GetTempPath();
-                string imgFileName = this.ViewModel.DropName + ".png";
+                string imgFileName = string.Concat((this.ViewModel.DropName ?? string.Empty).Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c)) + ".png";
 
                 string fullPath = Path.Combine(tempPath, imgFileName);
 
