@@ -123,7 +123,7 @@ namespace BrariVo.Common.App
 				var errorArg = lst.FirstOrDefault(x => x.StartsWith("/error"));
 				// Relaunch only when there is no /error argument yet, so a crash in the relaunched
 				// copy exits instead of looping.
-				if (errorArg == null)
+				if (errorArg != null)
 				{
 					System.Environment.Exit(1);
 					return;
