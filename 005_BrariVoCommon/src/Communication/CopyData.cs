@@ -24,7 +24,7 @@ namespace BrariVo.Common.Communication
             get
             {
                 CopyDataChannel ch = null;
-                int i = 0;
+                int i = -1;
                 foreach (CopyDataChannel chI in this.Dictionary.Values)
                 {
                     i++;
