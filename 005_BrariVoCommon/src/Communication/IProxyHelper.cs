@@ -8,6 +8,6 @@ namespace BrariVo.Common.Communication
     /// </summary>
     public interface IProxyHelper
     {
-        WebProxy CreateProxy(ProxyConfig config);
+        WebProxy CreateProxy(IProxyConfig config);
     }
 }
