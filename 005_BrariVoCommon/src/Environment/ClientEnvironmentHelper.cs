@@ -286,7 +286,7 @@ namespace BrariVo.Common.Environment
 
         public object GetTimeZone()
         {
-            return TimeZone.CurrentTimeZone.ToString();
+            return TimeZoneInfo.Local.Id;
         }
 
         public string GetUniqueId()
