@@ -15,7 +15,7 @@ namespace BrariVo.Common.Model
         //
         // KeyCode Property
         //
-        private const string KeyCode_Property = "KeyCode";
+        private const string KeyCode_Property = "Key";
 		private Key _KeyCode = Key.None;
 		public Key Key
 		{
@@ -35,7 +35,7 @@ namespace BrariVo.Common.Model
         //
         // Modifiers Property
         //
-        private const string Modifiers_Property = "Modifiers";
+        private const string Modifiers_Property = "Mods";
 		private ModifierKeys _Modifiers = ModifierKeys.None;
 		public ModifierKeys Mods
 		{
@@ -59,7 +59,7 @@ namespace BrariVo.Common.Model
         //
         // IsEnabled Property
         //
-        private const string IsEnabled_Property = "IsEnabled";
+        private const string IsEnabled_Property = "Enabled";
 		private bool _IsEnabled;
 		public bool Enabled
 		{
