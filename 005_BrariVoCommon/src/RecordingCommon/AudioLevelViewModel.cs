@@ -209,10 +209,14 @@ namespace BrariVo.Common.RecordingCommon
         {
             // Makes Stop do nothing while the capture is being disposed.
             stopping = true;
-            if (capture != null)
+            var stoppedCapture = sender as WasapiCapture ?? capture;
+            if (stoppedCapture != null)
             {
-                capture.Dispose();
-                capture = null;
+                stoppedCapture.Dispose();
+                if (ReferenceEquals(capture, stoppedCapture))
+                {
+                    capture = null;
+                }
             }
             stopping = false;
         }
