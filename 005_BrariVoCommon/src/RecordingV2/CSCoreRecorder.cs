@@ -282,8 +282,20 @@ namespace BrariVo.Common.RecordingV2
 			// safe stop in case we get here out of order during shutdowns
 			catch
 			{
+				// The WAV writer is still released so the file on disk is completed.
+				try
+				{
+					if (_writer is IDisposable)
+						((IDisposable)_writer).Dispose();
+				}
+				catch
+				{
+				}
 
+				_writer = null;
 			}
+
+			SelectedDevice = null;
 		}
 
 		private static WaveFormat WaveFormatFromBlob(Blob blob)
