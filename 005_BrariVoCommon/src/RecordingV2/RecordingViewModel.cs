@@ -166,7 +166,8 @@ namespace BrariVo.Common.RecordingV2
 
 				_videoEncoder = _videoViewModel.SelectedVideoWriter.GetVideoFileWriter(FileName + VideoExtension, Convert.ToInt32(FPS), quality, _imgProvider);
 
-				// The recorder is created on the first Start only and reused by later calls.
+				// The recorder is created when none is active; StopRecording clears it, so the next
+				// Start creates one with the new writer and provider.
 				if (_recorder == null)
 				{
 					_recorder = new Recorder(_videoEncoder, _imgProvider, Convert.ToInt32(FPS));
@@ -340,15 +341,15 @@ namespace BrariVo.Common.RecordingV2
 			// Held in a local so the background dispose acts on this recorder instance.
 			IRecorder recorder = _recorder;
 
-			Task t = Task.Run(() =>
-			{
-				recorder.Dispose();
-			});
-
 			try
 			{
 				_recorder.Stop();
+				Task t = Task.Run(() =>
+				{
+					recorder.Dispose();
+				});
 				await t;
+				_recorder = null;
 				_timer.Elapsed -= TimerOnElapsed;
 				_timer?.Stop();
 				_timing.Stop();
