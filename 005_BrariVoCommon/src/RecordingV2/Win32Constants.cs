@@ -38,7 +38,7 @@ namespace BrariVo.Common.RecordingV2
     /// </summary>
     internal enum SetWindowPositionFlags
     {
-        ShowWindow = 0x0400,
+        ShowWindow = 0x0040,
         NoActivate = 0x0010
     }
 }
