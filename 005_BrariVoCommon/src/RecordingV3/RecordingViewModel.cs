@@ -178,7 +178,7 @@ namespace BrariVo.Common.RecordingV3
                     if (screen.Bounds.Contains(new Point(r.Left, r.Top)))
                     {
                         // does the bounds of the monitor contain the selected portion of the screen
-                        if (screen.Bounds.Contains(new Point(r.Right, r.Bottom)))
+                        if (screen.Bounds.Contains(region))
                         {
                             // does the bounds of the monitor contain the selected portion of the screen
                             region.X -= screen.Bounds.X;
