@@ -118,7 +118,7 @@ namespace BrariVo.Common
                 }
 
                 _stopWatch.Stop();
-            }, _cancelSource.Token);
+            }, _cancelSource.Token).Unwrap();
         }
 
         public void Cancel()
