@@ -360,7 +360,7 @@ namespace BrariVo.Common.UserInterface
                         });
             }
 
-            return null;
+            return Task.FromResult(false);
         }
 
         public Task FileDownloaded(CampaignMedium medium)
