@@ -17,6 +17,8 @@ namespace BrariVo.Common.ViewModel
     {
         private NotifyCollectionChangedEventHandler eventHandler; 
 
+        private readonly HashSet<object> _dirtyTrackedCollections = new HashSet<object>();
+
         private readonly Dictionary<string, List<string>> _validationErrors = new Dictionary<string, List<string>>();
  
         /// <summary>
@@ -95,8 +97,8 @@ namespace BrariVo.Common.ViewModel
 
         /// <summary>
         /// Moves one shared handler from the old collection to the new one, so adding or removing
-        /// items also marks the model dirty. The handler is built on the first call and captures
-        /// that call's trackDirty; later calls reuse it.
+        /// items also marks the model dirty. The handler is built on the first call and reused; it
+        /// marks the model dirty only for collections that were set with trackDirty.
         /// </summary>
         protected bool SetValue<T>(string propertyName, ref T field, T newValue, bool trackDirty = false, bool validate = false)
         {
@@ -107,9 +109,9 @@ namespace BrariVo.Common.ViewModel
             {
                 eventHandler = (s,e)=>
                 {
-                    if (trackDirty)
+                    if (s != null && _dirtyTrackedCollections.Contains(s))
                     {
-                        IsDirty = trackDirty;
+                        IsDirty = true;
                     }
                 };
             }
@@ -117,11 +119,16 @@ namespace BrariVo.Common.ViewModel
             if (observableField != null)
             {
                 observableField.CollectionChanged -= eventHandler;
+                _dirtyTrackedCollections.Remove(observableField);
             }
 
             if (observableNewValue != null)
             {
                 observableNewValue.CollectionChanged += eventHandler;
+                if (trackDirty)
+                {
+                    _dirtyTrackedCollections.Add(observableNewValue);
+                }
             }
 
             var result = Set(propertyName, ref field, newValue);
