@@ -149,6 +149,7 @@ namespace Uploadinator.ViewModels
                 }
                 catch
                 {
+                    items = null;
                 }
                
                 // The list is replaced in one go after a successful fetch. On failure the current
@@ -362,9 +363,10 @@ namespace Uploadinator.ViewModels
         {
             // The item is removed from view before the server delete is confirmed. A later
             // "delete" push finds no existing item and is ignored.
-            Items.Remove(SelectedItem);
-            // The lambda reads SelectedItem when the task runs, after the removal above.
-            await RunAsyncItemAction(() => _brariVoWrapper.GetBrariVo().DeleteItem(SelectedItem));
+            var selectedItem = SelectedItem;
+            Items.Remove(selectedItem);
+            // The lambda uses the item captured before the removal above.
+            await RunAsyncItemAction(() => _brariVoWrapper.GetBrariVo().DeleteItem(selectedItem));
         }
 
         async void RenameSelectedItem(string newName)
