@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using BrariVo.Common.Data;
 using BrariVo.UI.ViewModels;
 using BrariVo.UI.Views;
@@ -40,7 +41,8 @@ namespace BrariVo.UI.Controls
 			// Only the window's top-left corner is tested against the working area, so an icon
 			// dragged partly off-screen stays put; if the corner leaves it, the window snaps back
 			// to where the drag began.
-			if (!Screen.WorkingArea.Contains(new System.Drawing.Point((int)left, (int)top)))
+			var dpi = VisualTreeHelper.GetDpi(this);
+			if (!Screen.WorkingArea.Contains(new System.Drawing.Point((int)(left * dpi.DpiScaleX), (int)(top * dpi.DpiScaleY))))
 			{
 				((Window)Parent).Top = lastValidTop;
 				((Window)Parent).Left = lastvalidLeft;
@@ -81,11 +83,12 @@ namespace BrariVo.UI.Controls
 					FloatingIconPosition position = new FloatingIconPosition();
 					position.Screen = this.Screen;
 					Window parent = (Window)Parent;
+					var dpi = VisualTreeHelper.GetDpi(this);
 
 					//determine where flyout should be positioned
-					if (top < Screen.Bounds.Height / 2)
+					if (top * dpi.DpiScaleY - Screen.Bounds.Top < Screen.Bounds.Height / 2)
 					{
-						if (left < Screen.Bounds.Width / 2)
+						if (left * dpi.DpiScaleX - Screen.Bounds.Left < Screen.Bounds.Width / 2)
 						{
 							position.Point = new Point(left + parent.ActualWidth, top + parent.ActualHeight);
 							position.Quadrant = ScreenQuadrant.Top1;
@@ -98,7 +101,7 @@ namespace BrariVo.UI.Controls
 					}
 					else
 					{
-						if (left < Screen.Bounds.Width / 2)
+						if (left * dpi.DpiScaleX - Screen.Bounds.Left < Screen.Bounds.Width / 2)
 						{
 							position.Point = new Point(left + parent.ActualWidth, top);
 							position.Quadrant = ScreenQuadrant.Bottom1;
@@ -110,6 +113,7 @@ namespace BrariVo.UI.Controls
 						}
 					}
 
+					position.Point = new Point(position.Point.X * dpi.DpiScaleX, position.Point.Y * dpi.DpiScaleY);
 					this.ViewModel.ShowFlyoutCommand.Execute(position);
 				}
 			}
