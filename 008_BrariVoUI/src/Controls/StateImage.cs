@@ -56,7 +56,7 @@ namespace BrariVo.UI.Controls
             return (ImageSource)obj.GetValue(UncheckedProperty);
         }
 
-        public static void SetUnchecked(DependencyObject obj, string value)
+        public static void SetUnchecked(DependencyObject obj, ImageSource value)
         {
             obj.SetValue(UncheckedProperty, value);
         }
@@ -76,7 +76,7 @@ namespace BrariVo.UI.Controls
             return (ImageSource)obj.GetValue(DisabledProperty);
         }
 
-        public static void SetDisabled(DependencyObject obj, string value)
+        public static void SetDisabled(DependencyObject obj, ImageSource value)
         {
             obj.SetValue(DisabledProperty, value);
         }
