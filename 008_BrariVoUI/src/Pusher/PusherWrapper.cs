@@ -217,12 +217,13 @@ namespace BrariVo.UI.Pusher
                     userChannel.EventEmitted -= UserChannel_EventEmitted;
                 }
 
-                if (_pusher != null)
+                var pusher = _pusher;
+                if (pusher != null)
                 {
-                    _pusher.ExceptionOccured -= ExceptionHandler;
+                    pusher.ExceptionOccured -= ExceptionHandler;
                     await Task.Delay(100);
                     _logger.Info(message: "[PUSHER1] Disconnect");
-                    _pusher.Disconnect();
+                    pusher.Disconnect();
                 }
             }
             catch (Exception ex)
