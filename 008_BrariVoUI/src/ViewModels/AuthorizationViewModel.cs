@@ -78,7 +78,7 @@ namespace BrariVo.UI.ViewModels
 		}
 		public void SignIn(string defaultName = null, string error = null)
 		{
-			Navigate<LoginView, LoginViewModel>(defaultName);
+			Navigate<LoginView, LoginViewModel>(defaultName, error);
 		}
 
 		public void RegisterAccount(string defaultName = null)
