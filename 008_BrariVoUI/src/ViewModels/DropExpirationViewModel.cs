@@ -163,8 +163,8 @@ namespace BrariVo.UI.ViewModels
             // and resets the values even when it was already selected.
             SelectedOption = null;
             SelectedOption = _optionNever;
-            // This must come after the selection. Selecting an option without a value sets
-            // MarkToRemove to false, which would undo this flag.
+            // This comes after the selection. Selecting an option with a value sets
+            // MarkToRemove to false, which clears this flag again.
             MarkToRemove = true;
         }
 
@@ -212,7 +212,7 @@ namespace BrariVo.UI.ViewModels
                         RaisePropertyChanged(ExpirationDescriptionTooltip_Property);
 
                         // Picking a real expiry after a cancel clears the removal mark again.
-                        if (!_SelectedOption.Data.HasValue)
+                        if (_SelectedOption.Data.HasValue)
                             MarkToRemove = false;
                     }
 
