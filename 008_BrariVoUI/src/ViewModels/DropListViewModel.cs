@@ -989,10 +989,10 @@ namespace BrariVo.UI.ViewModels
 
             IsRefreshing = true;
             
-            // Pages hold 6 items, so this is the number of pages already shown, rounding a partial
-            // page up. For example, 13 items give ceil(2.17) = 3 and the next request is page 4,
-            // while 12 items give 2 and the next request is page 3.
-            int lastPage = (int)Math.Ceiling(Drops.Count / 6d);
+            // Pages hold 6 items, so this is the number of full pages already shown, rounding a
+            // partial page down. For example, 13 items give floor(2.17) = 2 and the next request is
+            // page 3, and 12 items also give 2 and the next request is page 3.
+            int lastPage = (int)Math.Floor(Drops.Count / 6d);
 
             try
             {
@@ -1020,6 +1020,7 @@ namespace BrariVo.UI.ViewModels
 
                 foreach (var dropItem in items)
                 {
+                    EnsureDontExists(dropItem.Data.Href);
                     Drops.Add(dropItem);
                 }
 
