@@ -58,8 +58,8 @@ namespace BrariVo.UI.ViewModels
                 window.Height = 64 * scale;
                 // Placed 20 units in from the top-left of the working area, so it avoids the
                 // taskbar.
-                window.Top = screen.WorkingArea.Top + 20;
-                window.Left = screen.WorkingArea.Left + 20;
+                window.Top = screen.WorkingArea.Top / scale + 20;
+                window.Left = screen.WorkingArea.Left / scale + 20;
                 
                 _windows.Add(window);
                 i++;
