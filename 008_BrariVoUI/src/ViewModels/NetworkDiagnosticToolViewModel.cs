@@ -190,9 +190,10 @@ namespace BrariVo.UI.ViewModels
                 request.Timeout = 4000;
                 request.Method = "HEAD";
                 HttpWebResponse response = await request.GetResponseAsync() as HttpWebResponse;
+                HttpStatusCode statusCode = response.StatusCode;
                 response.Close();
 
-                if (response.StatusCode == HttpStatusCode.OK)
+                if (statusCode == HttpStatusCode.OK)
                 {
                     return true;
                 }
