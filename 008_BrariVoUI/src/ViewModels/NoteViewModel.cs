@@ -147,6 +147,7 @@ namespace BrariVo.UI.ViewModels
 					( "Error occurred", "Unable to add a note" );
 				
 				_logger.Error( "Unable to add a note", ex, true );
+				return;
 			}
 			finally
 			{
