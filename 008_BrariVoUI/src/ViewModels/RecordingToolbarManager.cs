@@ -110,8 +110,13 @@ namespace BrariVo.UI.ViewModels
             at.WindowStyle = WindowStyle.None;
             at.SizeToContent = SizeToContent.Manual;
             at.ResizeMode = ResizeMode.NoResize;
-            // Reactivates itself whenever focus leaves, so the overlay stays on top.
-            at.Deactivated += (s, e) => ((Window)s).Activate();
+            // Reactivates itself whenever focus leaves for anything but the toolbar, so the overlay
+            // stays on top.
+            at.Deactivated += (s, e) => at.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (((Window)s).IsVisible && !_toolbarWindows.Any(w => w.IsActive))
+                    ((Window)s).Activate();
+            }));
             _webcam = new WebcamView();
             _webcam.DataContext = _webcamViewModel;
             at.Content = _webcam;
@@ -158,13 +163,12 @@ namespace BrariVo.UI.ViewModels
             }
             var tWindow = _toolbarWindows.First();
             Screen scr;
-            // The screen is picked from the toolbar window's current position, not from the
-            // selection.
+            // The screen is picked from the selection.
             if (Screen.AllScreens.Length == 1) // if only 1 monitor
                 scr = Screen.PrimaryScreen;
             else
-                scr = Screen.FromRectangle(new System.Drawing.Rectangle((int)(tWindow.Left), (int)(tWindow.Top), (int)(tWindow.Width), (int)(tWindow.Height)));
-            var bounds = new Rect(scr.Bounds.X, scr.Bounds.Y, scr.Bounds.Width, scr.Bounds.Height);
+                scr = Screen.FromRectangle(new System.Drawing.Rectangle((int)(_selectedArea.X), (int)(_selectedArea.Y), (int)(_selectedArea.Width), (int)(_selectedArea.Height)));
+            var bounds = new Rect(RealPixelsToWpf(new Point(scr.Bounds.Left, scr.Bounds.Top)), RealPixelsToWpf(new Point(scr.Bounds.Right, scr.Bounds.Bottom)));
 
             Orientation toolbarOrientation = Orientation.Horizontal;
             // The position comes back in WPF units, and the orientation chosen depends on the
@@ -467,15 +471,18 @@ namespace BrariVo.UI.ViewModels
             else if ((locationType & LocationType.Right) == LocationType.Right)
             {
                 p.X = selection.Right + 4;
-                // Centring here uses TOOLBAR_WIDTH, not VERTICAL_TOOLBAR_HEIGHT, and the result is
-                // not clamped.
-                p.Y = selection.Top + (selection.Height / 2) - (TOOLBAR_WIDTH / 2);
+                // Centring here uses VERTICAL_TOOLBAR_HEIGHT, and the result is clamped.
+                p.Y = selection.Top + (selection.Height / 2) - (VERTICAL_TOOLBAR_HEIGHT / 2);
+                if (p.Y < bounds.Top) p.Y = bounds.Top;
+                if (p.Y + VERTICAL_TOOLBAR_HEIGHT > bounds.Bottom) p.Y = bounds.Bottom - VERTICAL_TOOLBAR_HEIGHT;
                 toolbarOrientation = Orientation.Vertical;
             }
             else if ((locationType & LocationType.Left) == LocationType.Left)
             {
                 p.X = selection.Left - VERTICAL_TOOLBAR_WIDTH - 4;
-                p.Y = selection.Top + (selection.Height / 2) - (TOOLBAR_WIDTH / 2);
+                p.Y = selection.Top + (selection.Height / 2) - (VERTICAL_TOOLBAR_HEIGHT / 2);
+                if (p.Y < bounds.Top) p.Y = bounds.Top;
+                if (p.Y + VERTICAL_TOOLBAR_HEIGHT > bounds.Bottom) p.Y = bounds.Bottom - VERTICAL_TOOLBAR_HEIGHT;
                 toolbarOrientation = Orientation.Vertical;
             }
             else
