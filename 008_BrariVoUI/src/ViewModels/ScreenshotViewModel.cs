@@ -217,7 +217,7 @@ namespace BrariVo.UI.ViewModels
             }
         }
 
-        private const string ShareAfterUpload_Property = "ShareAfterUpload ";
+        private const string ShareAfterUpload_Property = "ShareAfterUpload";
         private bool _ShareAfterUpload = false;
         /// <summary>
         /// Sets and gets the ShareAfterUpload property.
