@@ -91,6 +91,13 @@ namespace BrariVo.UI.ViewModels
 
             _window.WindowStyle = WindowStyle.None;
 
+            _window.Closed += (s, e) =>
+            {
+                _mouseListener.MouseMove -= _mouseListener_MouseMove;
+
+                if (ReferenceEquals(_window, s)) _window = null;
+            };
+
             _viewModel.Complete += (s, e) =>
             {
                 _window.Close();
@@ -118,6 +125,7 @@ namespace BrariVo.UI.ViewModels
             // MouseMove is hooked only after the window exists, and Close unhooks it.
             _mouseListener.MouseMove += _mouseListener_MouseMove;
 
+            _window.Show();
         }
 
         public override void Freeze()
