@@ -89,7 +89,13 @@ namespace BrariVo.UI.ViewModels {
 			if (Toolbar.Time > base.GetVideoLengthLimit(Toolbar.RecordingMode)) {
 				_trackingService.WebcamRecordingFinished(CampaignMedium.RecordingTimeLimit, Toolbar.IsAudioChecked, Toolbar.VideoQuality, Toolbar.Time);
 				_syncContext.Post(async (state) => {
-					await FinishAndUpload();
+					try {
+						await FinishAndUpload();
+					}
+					catch (Exception ex) {
+						_logger.Error(ex);
+						this.IsProcessing = false;
+					}
 				}, Guid.NewGuid());
 
 			}
@@ -650,6 +656,7 @@ namespace BrariVo.UI.ViewModels {
 					OnComplete();
 					return;
 				}
+				return;
 			}
 			else {
 				// ConfigureAwait(false) lets the code continue off the UI thread, which is why
@@ -658,7 +665,13 @@ namespace BrariVo.UI.ViewModels {
 			}
 
 			_syncContext.Post(async (sendState) => {
-				await FinishAndUpload();
+				try {
+					await FinishAndUpload();
+				}
+				catch (Exception ex) {
+					_logger.Error(ex);
+					this.IsProcessing = false;
+				}
 			}, Guid.NewGuid());
 
 
