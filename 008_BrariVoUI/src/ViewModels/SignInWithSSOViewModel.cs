@@ -34,7 +34,14 @@ namespace BrariVo.UI.ViewModels
         }
         private async void ExecuteHandleUrlChanged(string address)
         {
-            await HandleUrlChanged(UrlAddress);
+            try
+            {
+                await HandleUrlChanged(UrlAddress);
+            }
+            catch (Exception)
+            {
+                IsBusy = false;
+            }
         }
         private async Task HandleUrlChanged(string urlAddress)
         {
