@@ -28,6 +28,8 @@ namespace BrariVo.UI.ViewModels
         /// </summary>
         private VideoCaptureDevice videoSource;
 
+        private int monikerChangeVersion;
+
         public ImageSource WebCamImage
         {
             get { return _WebCamImage; }
@@ -162,10 +164,14 @@ namespace BrariVo.UI.ViewModels
             if (!string.IsNullOrEmpty(WebCamMoniker))
             {
                 StopVideo();
+                var version = ++monikerChangeVersion;
 
                 // Gives the old device a moment to release after SignalToStop before the new one
                 // is opened.
                 await PutTaskDelay(250);
+
+                if (version != monikerChangeVersion)
+                    return;
 
                 videoSource = new VideoCaptureDevice(WebCamMoniker);
 
