@@ -37,8 +37,6 @@ namespace BrariVo.UI.Views
         /// </summary>
         private void ScreenRecordingView_Unloaded(object sender, RoutedEventArgs e)
         {
-            this.Loaded -= ScreenRecordingView_Loaded;
-            this.Unloaded -= ScreenRecordingView_Unloaded;
             this.ViewModel.RecordingStarted -= ViewModel_RecordingStarted;
             this.ViewModel.RecordingStopped -= ViewModel_RecordingStopped;
             ((WindowViewModelBase)this.ViewModel).Cancel -= ViewModel_Cancel;
@@ -118,21 +116,29 @@ namespace BrariVo.UI.Views
                 Content = toolbar,
             };
 
-            // Any focus loss is undone at once, so the toolbar keeps focus while it is shown.
-            toolbarWindow.Deactivated += (s, e) => ((Window)s).Activate();
+            // Focus lost to anything other than the host window is undone, so the toolbar keeps focus while it is shown.
+            toolbarWindow.Deactivated += (s, e) => toolbarWindow.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                var host = Window.GetWindow(this);
+                if (((Window)s).IsVisible && (host == null || !host.IsActive))
+                {
+                    ((Window)s).Activate();
+                }
+            }));
 
             return toolbarWindow;
         }
 
         /// <summary>
-        /// The field is not cleared after Close, so later calls to EnsureToolbarReady see the
-        /// closed window rather than building a new one.
+        /// The field is cleared after Close, so later calls to EnsureToolbarReady build a new
+        /// window rather than reusing the closed one.
         /// </summary>
         private void ViewModel_RecordingStopped(object sender, EventArgs e)
         {
             if (this._toolbarWindow != null)
             {
                 this._toolbarWindow.Close();
+                this._toolbarWindow = null;
             }
 
             this.CloseFullScreenToolbars();
