@@ -11,11 +11,11 @@ namespace BrariVo.UI.Common.Converters
 	{
 		public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			// Expects exactly an int then a bool; an unset binding value fails the casts.
-			var count = (int)value[0];
-			var isUploading = (bool)value[1];
+			// Expects an int then a bool; any other value (such as an unset binding) collapses the hint.
+			var count = value[0] as int?;
+			var isUploading = value[1] as bool?;
 
-			return (count == 0 && !isUploading) ? Visibility.Visible : Visibility.Collapsed;
+			return (count == 0 && isUploading == false) ? Visibility.Visible : Visibility.Collapsed;
 		}
 
 		public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
