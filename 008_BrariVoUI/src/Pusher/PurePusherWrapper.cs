@@ -330,9 +330,10 @@ namespace BrariVo.UI.Pusher
                 request.Method = "HEAD";
 
                 var response = await request.GetResponseAsync() as HttpWebResponse;
+                var statusCode = response.StatusCode;
                 response.Close();
 
-                if (response.StatusCode == HttpStatusCode.OK)
+                if (statusCode == HttpStatusCode.OK)
                 {
                     return true;
                 }
