@@ -4,8 +4,10 @@ using System.Threading.Tasks;
 using BrariVo.Common.Communication;
 using BrariVo.Common.Data;
 using BrariVo.Common.Environment;
+using BrariVo.Common.Model;
 using BrariVo.Common.UserInterface;
 using BrariVo.Common.UserInterface.Tracking;
+using BrariVo.Data.Services;
 using BrariVo.UI.AppLogic;
 using BrariVo.UI.ViewModels;
 using Unity;
@@ -26,8 +28,10 @@ namespace BrariVo.Tests.Api
 
         public void Dispose() => _app.Dispose();
 
-        [Fact]
-        public async Task NextPage_FollowsTheFirst_WithoutRepeatingDrops()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task NextPage_FollowsTheFirst_WithoutRepeatingDrops(bool dropStreamedInFirst)
         {
             await _app.SignIn();
             for (var i = 0; i < 8; i++)
@@ -45,13 +49,19 @@ namespace BrariVo.Tests.Api
             using (var list = _app.Get<DropListViewModel>())
             {
                 await list.RefreshItems();
+                if (dropStreamedInFirst)
+                {
+                    // A drop made elsewhere goes on top, as DataSource_Added puts it, and leaves a partial page.
+                    await _app.Get<IDropCreator>().AddBookmark("https://example.org/8");
+                    list.Drops.Insert(0, new DropItem((await _app.Get<ItemService>().GetItemsAsync(1, 1)).Single()));
+                }
                 var first = list.Drops.Select(d => d.Data.Href).ToList();
                 await list.GetMoreItems();
 
-                Assert.Equal(6, first.Count);
-                Assert.Equal(first, list.Drops.Take(6).Select(d => d.Data.Href));
-                Assert.Equal(8, list.Drops.Select(d => d.Data.Href).Distinct().Count());
-                Assert.Equal(new[] { "https://example.org/1", "https://example.org/0" }, list.Drops.Skip(6).Select(d => d.Data.RemoteUrl));
+                Assert.Equal(dropStreamedInFirst ? 7 : 6, first.Count);
+                Assert.Equal(first, list.Drops.Take(first.Count).Select(d => d.Data.Href));
+                Assert.Equal(first.Count + 2, list.Drops.Select(d => d.Data.Href).Distinct().Count());
+                Assert.Equal(new[] { "https://example.org/1", "https://example.org/0" }, list.Drops.Skip(first.Count).Select(d => d.Data.RemoteUrl));
             }
         }
     }
