@@ -13,6 +13,8 @@ using BrariVo.Data.Model;
 using BrariVo.Data.Services;
 using BrariVo.Tests.Common;
 using BrariVo.UI.AppLogic.Restrictions;
+using BrariVo.UI.Model;
+using BrariVo.UI.ViewModels;
 using Xunit;
 using ZalbeVo;
 
@@ -178,6 +180,12 @@ namespace BrariVo.Tests.Api
             item = await _app.Get<IItemService>().GetItemAsync(drop.Data.Href);
             Assert.False(item.IsPasswordProtected);
             Assert.Null(item.ExpiresAt);
+
+            // Cancel marks the expiry for removal; a timed option picked after it is applied instead.
+            var expiry = _app.Get<DropExpirationViewModel>();
+            expiry.MarkToRemove = true;
+            expiry.SelectedOption = expiry.Options.OfType<DropExpirationTimeItem>().First();
+            Assert.False(expiry.MarkToRemove);
         }
 
         [Fact]
