@@ -59,7 +59,7 @@ namespace BrariVo.Annotate.Shapes
             var mainImage = Context.MainImage.Source;
             // Only the part of the drag inside the image is pixelated; a drag fully outside
             // discards the shape.
-            var cropArea = GetCropArea(topLeft, area.Value, mainImage.Width, mainImage.Height);
+            var cropArea = GetCropArea(topLeft, new Rect(area.Value.X, area.Value.Y, area.Value.Width / _scale.Current, area.Value.Height / _scale.Current), mainImage.Width, mainImage.Height);
             if (cropArea.Equals(Rect.Empty))
             {
                 Discard();
@@ -67,8 +67,6 @@ namespace BrariVo.Annotate.Shapes
             }
 
             // adjust offsets
-            cropArea.Width /= _scale.Current;
-            cropArea.Height /= _scale.Current;
             cropArea.X = ToDpiXDependent(cropArea.X);
             cropArea.Y = ToDpiYDependent(cropArea.Y);
             cropArea.Width = ToDpiXDependent(cropArea.Width);

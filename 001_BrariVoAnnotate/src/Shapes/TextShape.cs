@@ -135,7 +135,7 @@ namespace BrariVo.Annotate.Shapes {
                 // The edit box matches the displayed text size. A font size of 30 in a 300-wide
                 // Viewbox around a 150-wide text block gives 60.
                 var textHeight = _output.FontSize * _viewBox.GetScaleFactor();
-                if (double.IsNaN(textHeight) || textHeight <= 0) {
+                if (double.IsNaN(textHeight) || double.IsInfinity(textHeight) || textHeight <= 0) {
                     textHeight = _output.FontSize;
                 }
 

@@ -24,11 +24,17 @@ namespace BrariVo.Annotate.Styles
         
 
         /// <summary>
-        /// A null value falls back to the property's metadata default. Despite the name, this
-        /// always appends, so the same property can be listed twice.
+        /// A null value falls back to the property's metadata default. An existing entry for the
+        /// same property is replaced.
         /// </summary>
         public ShapeStyleProperty AddOrReplace(string label, DependencyProperty property, object value = null)
         {
+            var existing = this[property];
+            if (existing != null)
+            {
+                existing.ValueChanged -= ShapeProperty_ValueChanged;
+                Remove(existing);
+            }
             if(value == null)
             {
                 value = property.DefaultMetadata.DefaultValue;

@@ -30,15 +30,15 @@ namespace BrariVo.Annotate.Styles
        
 
         /// <summary>
-        /// Copies this instance's Property and Value; the argument is not read, and Label and the
-        /// flags start empty or false.
+        /// Copies the argument's Property, Value and Label; the flags start false.
         /// </summary>
         public virtual ShapeStyleEditable Copy(ShapeStyleProperty copyFrom)
         {
             var result = new ShapeStyleEditable
             {
-                Property = Property,
-                Value = Value,                
+                Property = copyFrom.Property,
+                Value = copyFrom.Value,
+                Label = copyFrom.Label
             };
 
             return result;

@@ -120,7 +120,12 @@ namespace BrariVo.Annotate.ViewModels
       get { return SelectedTool; }
       set
       {
-        if(SelectedTool!=value)
+        if(value == null)
+        {
+          // A cleared UI selection keeps the current tool and pushes it back to the selector.
+          RaisePropertyChanged(SelectedToolFromUI_Property);
+        }
+        else if(SelectedTool!=value)
         {
           SelectedTool = value;
           TrackToolChanged(SelectedTool);

@@ -16,8 +16,8 @@ namespace BrariVo.Annotate.Utilities.Converters
                 return val;
             }
 
-            // A string parameter is parsed using the current culture.
-            double multiplier = System.Convert.ToDouble(parameter);
+            // A string parameter is parsed using the invariant culture.
+            double multiplier = System.Convert.ToDouble(parameter, System.Globalization.CultureInfo.InvariantCulture);
             return val * multiplier;
         }
 
