@@ -1,59 +1,138 @@
-using BrariVo.Data.Core;
-using Newtonsoft.Json;
-using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using BrariVo.Data.Core;
+using RestSharp;
 
 namespace BrariVo.Data.Services
 {
     /// <summary>
-    /// Calls the v4 collections API with a bearer JWT from the current context instead of the
-    /// authorized base service's credentials.
+    /// Service to manage Collections
     /// </summary>
-    public class CollectionsService : JWTServiceBase
+    public class CollectionService : GraphQLServiceBase
     {
-        public CollectionsService(IBrariVoContextLocator contextLocator)
-            : base(contextLocator) { }
+        /// <summary>
+        /// Constructor to Create with Context
+        /// </summary>
+        /// <param name="contextLocator">Service Locator</param>
+        public CollectionService(IBrariVoContextLocator contextLocator) : base(contextLocator) { }
 
-        public async Task<List<Collection>> ListCollections()
+        
+        
+
+        /// <summary>
+        /// Get all CollectionsWithItemsRequest for account
+        /// </summary>
+        /// <returns>CollectionsWithItemsRequest request object</returns>
+        public async Task<CollectionsWithItemsRequest> GetCollectionsWithItems()
         {
-            try
+            // The query runs on a thread-pool thread; the catch below only sees exceptions raised
+            // while building and starting the request, since the returned task is passed through
+            // unawaited.
+            return await Task.Run(() =>
             {
-                var client = GetClient(false, "");
-                var request = new RestRequest($"/v4/collections", Method.GET);
-                AddHeaders(request);
-                var response = await ExecuteAsync<List<Collection>>(client, request, null);
-                return response;
-            }
-            catch (Exception ex)
-            {
-                // Every failure, including deserialization and network errors, is wrapped so
-                // callers only need to catch CollectionException.
-                throw new CollectionException("Exception getting All Collections", ex);
-            }
+                try
+                {
+                    #region GraphQL Query
+                    var client = GetClient();
+                    var request = new RestRequest(Method.POST);
+                    AddHeaders(request);
+                    request.AddParameter("application/json", 
+                        "{\"query\":\"query Collections{collections{ id name items{ id slug name } } }\",\"operationName\":\"Collections\"}", 
+                        ParameterType.RequestBody);
+                    #endregion
+                    // The returned task is unwrapped by Task.Run, so a failure inside it surfaces
+                    // to the caller as that exception, not as a CollectionException.
+                    return ExecuteAsync<CollectionsWithItemsRequest>(client, request);
+                }
+                catch (Exception ex)
+                {
+                    throw new CollectionException("Exception getting All Collections", ex);
+                }
+            });
         }
 
-        public async Task<Collection> CreateCollection(string collectionName, bool isPublic)
+        /// <summary>
+        /// Get the list of collections for the account
+        /// </summary>
+        public async Task<CollectionListRequest> GetCollectionList()
         {
+            return await Task.Run(() =>
+            {
+                try
+                {
+                    #region GraphQL Query
+                    var client = GetClient();
+                    var request = new RestRequest(Method.POST);
+                    AddHeaders(request);
+                    request.AddParameter("application/json",
+                        "{\"query\":\"query item {collections {id name currentUserPermission} }\",\"operationName\":\"item\"}",
+                        ParameterType.RequestBody);
+                    #endregion
+
+                    return ExecuteAsync<CollectionListRequest>(client, request);
+                }
+                catch (Exception ex)
+                {
+                    throw new CollectionException("Exception getting Collection List", ex);
+
+                }
+            });
+        }
+
+        /// <summary>
+        /// Get the collections a drop belongs to
+        /// </summary>
+        public async Task<CollectionListOfDropRequest> GetCollectionListOfDrop(string slug)
+        {
+            return await Task.Run(() =>
+            {
+                try
+                {
+                    #region GraphQL Query
+                    var client = GetClient();
+                    var request = new RestRequest(Method.POST);
+                    AddHeaders(request);
+                    // The slug is escaped twice over: once for the GraphQL string literal and once
+                    // for the JSON body, so quotes and backslashes in it cannot end the query
+                    // early. This query has no operationName.
+                    request.AddParameter("application/json",
+                        "{\"query\":\"query { item (slug: \\\"" + EscapeGraphQLString(slug) + "\\\") { collections { id name } } }" + "\"}",
+                        ParameterType.RequestBody);
+                    #endregion
+
+                    return ExecuteAsync<CollectionListOfDropRequest>(client, request);
+                }
+                catch (Exception ex)
+                {
+                    throw new CollectionException("Exception getting Drop's Collections", ex);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Create a new collection request
+        /// </summary>
+        public async Task<bool> CreateCollectionAsync(string name, bool ispublic)
+        {
+            // Unlike the query methods, the mutations await directly, so exceptions from the
+            // request itself are wrapped in CollectionException.
             try
             {
-                var client = GetClient(false, "");
-                var request = new RestRequest($"/v4/collections/", Method.POST);
+                #region GraphQL Query
+                var client = GetClient();
+                var request = new RestRequest(Method.POST);
                 AddHeaders(request);
+                request.AddParameter("application/json",
+                    "{\"query\":\"mutation { createCollection ( name: \\\"" + EscapeGraphQLString(name) + "\\\", isPublic: " + ispublic.ToString().ToLower() + " ) { name isPublic } }\"}",
+                    ParameterType.RequestBody);
+                #endregion
 
-                // JsonConvert.ToString quotes and escapes the name, so quotes or backslashes in it
-                // cannot break the JSON. The bool is lowercased because JSON literals are
-                // "true"/"false", not "True"/"False".
-                string bodyString = @"{
-  ""collection"": {
-    ""name"": " + JsonConvert.ToString(collectionName) + @",
-    ""is_public"": " + isPublic.ToString().ToLower() + @"
-  }
-}";
-                request.AddParameter("application/json", bodyString, ParameterType.RequestBody);
-                var response = await ExecuteAsync<Collection>(client, request, null);
-                return response;
+                var response = await ExecuteAsync(client, request);
+                // Success means only that the raw response text does not contain the word
+                // "errors"; a name or slug containing that word in the echoed fields would also
+                // read as a failure.
+                return (response.Contains(("errors")) == false);
             }
             catch (Exception ex)
             {
@@ -61,119 +140,49 @@ namespace BrariVo.Data.Services
             }
         }
 
-        public async Task<Collection> UpdateCollection(long collectionId, string collectionName, bool isPublic)
+        /// <summary>
+        /// Rename a collection
+        /// </summary>
+        public async Task<bool> RenameCollectionAsync(Int64 id, string name)
         {
             try
             {
-                var client = GetClient(false, "");
-                var request = new RestRequest($"/v4/collections/{collectionId}", Method.PUT);
+                #region GraphQL Query
+                var client = GetClient();
+                var request = new RestRequest(Method.POST);
                 AddHeaders(request);
+                request.AddParameter("application/json",
+                    "{\"query\":\"mutation { updateCollection (id: " + id + " name: \\\"" + EscapeGraphQLString(name) + "\\\") { id name } }\"}",
+                    ParameterType.RequestBody);
+                #endregion
 
-                // Same body as create; both name and visibility are always sent, so a caller
-                // changing one must pass the current value of the other.
-                string bodyString = @"{
-  ""collection"": {
-    ""name"": " + JsonConvert.ToString(collectionName) + @",
-    ""is_public"": " + isPublic.ToString().ToLower() + @"
-  }
-}";
-
-                request.AddParameter("application/json", bodyString, ParameterType.RequestBody);
-                var response = await ExecuteAsync<Collection>(client, request, null);
-                return response;
+                var response = await ExecuteAsync(client, request);
+                return (response.Contains(("errors")) == false);
             }
             catch (Exception ex)
             {
-                throw new CollectionException("Exception updating Collection", ex);
+                throw new CollectionException("Exception renaming Collection", ex);
             }
         }
 
-        public async Task<List<Item>> AddItemToCollection(long collectionId, string slug)
+        /// <summary>
+        /// Delete Collection
+        /// </summary>
+        public async Task<bool> DeleteCollectionAsync(Int64 id)
         {
             try
             {
-                var client = GetClient(false, "");
-                var request = new RestRequest($"/v4/collections/{collectionId}/items", Method.POST);
+                #region GraphQL Query
+                var client = GetClient();
+                var request = new RestRequest(Method.POST);
                 AddHeaders(request);
+                request.AddParameter("application/json",
+                    "{\"query\":\"mutation { removeCollection ( id: " + id + " )\\t{ id } }\"}",
+                    ParameterType.RequestBody);
+                #endregion
 
-                // Body is {"slugs":["<slug>"]} with the slug escaped; the endpoint accepts a list
-                // but only one slug is sent.
-                var data = "{\"slugs\":[" + JsonConvert.ToString(slug) + "]}";
-                request.AddParameter("application/json", data, ParameterType.RequestBody);
-                var response = await ExecuteAsync<List<Item>>(client, request, null);
-                return response;
-            }
-            catch (Exception ex)
-            {
-                throw new CollectionException("Exception adding item to Collection", ex);
-            }
-        }
-
-        public async Task<List<Item>> RemoveItemFromCollection(long collectionId, string slug)
-        {
-            try
-            {
-                var client = GetClient(false, "");
-                // DELETE carries a JSON body here; the slug to remove travels in the body, not the
-                // URL.
-                var request = new RestRequest($"/v4/collections/{collectionId}/items", Method.DELETE);
-                AddHeaders(request);
-
-                var data = "{\"slugs\":[" + JsonConvert.ToString(slug) + "]}";
-                request.AddParameter("application/json", data, ParameterType.RequestBody);
-                var response = await ExecuteAsync<List<Item>>(client, request, null);
-                return response;
-            }
-            catch (Exception ex)
-            {
-                throw new CollectionException("Exception deleting Collection item", ex);
-            }
-        }
-
-        public async Task<Drop> GetDropCollections(string slug)
-        {
-            try
-            {
-                var client = GetClient(false, "");
-                // Uses the v2 items endpoint and reads the "item" property of the response, which
-                // holds the drop with its collections list.
-                var request = new RestRequest($"/v2/items/" + slug, Method.GET);
-                AddHeaders(request);
-                var response = await ExecuteAsync<Drop>(client, request, "item");
-                return response;
-            }
-            catch (Exception ex)
-            {
-                throw new CollectionException("Exception getting drop's collections", ex);
-            }
-        }
-
-        public async Task<Collection> GetCollection(long collectionId)
-        {
-            try
-            {
-                var client = GetClient(false, "");
-                var request = new RestRequest($"/v4/collections/{collectionId}", Method.GET);
-                AddHeaders(request);
-                var response = await ExecuteAsync<Collection>(client, request, null);
-                return response;
-            }
-            catch (Exception ex)
-            {
-                throw new CollectionException("Exception getting Collection", ex);
-            }
-        }
-
-        public async Task<bool> DeleteCollection(long collectionId)
-        {
-            try
-            {
-                var client = GetClient(false, "");
-                var request = new RestRequest($"/v4/collections/{collectionId}", Method.DELETE);
-                AddHeaders(request);
-                // Any response without an exception counts as success; the body is not used.
-                await ExecuteAsync<Collection>(client, request, null);
-                return true;
+                var response = await ExecuteAsync(client, request);
+                return (response.Contains(("errors")) == false);
             }
             catch (Exception ex)
             {
@@ -181,101 +190,225 @@ namespace BrariVo.Data.Services
             }
         }
 
+        /// <summary>
+        /// Insert drop into Collection
+        /// </summary>
+        /// <param name="id">Collection Id</param>
+        /// <param name="slug">Drop Slug</param>
+        /// <returns></returns>
+        public async Task<bool> InsertDropIntoCollectionAsync(long id, string slug)
+        {
+            try
+            {
+                #region GraphQL Query
+                var client = GetClient();
+                var request = new RestRequest(Method.POST);
+                AddHeaders(request);
+                request.AddParameter("application/json",
+                    "{\"query\":\"mutation { createCollectionItem ( collectionId: " + id + ", slug: \\\"" + EscapeGraphQLString(slug) + "\\\" ) { collectionId slug } }\"}",
+                    ParameterType.RequestBody);
+                #endregion
+
+                var response = await ExecuteAsync(client, request);
+                return (response.Contains(("errors")) == false);
+            }
+            catch (Exception ex)
+            {
+                throw new CollectionException("Exception inserting drop into Collection", ex);
+            }
+        }
+
+        /// <summary>
+        /// Remove Drop From Collection
+        /// </summary>
+        /// <param name="id">Collection Id</param>
+        /// <param name="slug">Drop Slug</param>
+        /// <returns></returns>
+        public async Task<bool> RemoveDropFromCollectionAsync(long id, string slug)
+        {
+            try
+            {
+                #region GraphQL Query
+                var client = GetClient();
+                var request = new RestRequest(Method.POST);
+                AddHeaders(request);
+                request.AddParameter("application/json",
+                    "{\"query\":\"mutation { removeCollectionItem ( collectionId: " + id + ", slug: \\\"" + EscapeGraphQLString(slug) + "\\\" )\\t{ collectionId slug } }\"}",
+                    ParameterType.RequestBody);
+                #endregion
+
+                var response = await ExecuteAsync(client, request);
+                return (response.Contains(("errors")) == false);
+            }
+            catch (Exception ex)
+            {
+                throw new CollectionException("Exception removing drop from Collection", ex);
+            }
+        }
+        /// <summary>
+        /// Add Headers to request
+        /// </summary>
+        /// <param name="request"></param>
         private void AddHeaders(RestRequest request)
         {
+            // GraphicQLToken is empty until GetToken succeeds, so calls made before that send
+            // "Bearer " with no token.
+            request.AddHeader("authorization", "Bearer " + GraphicQLToken);
             request.AddHeader("content-type", "application/json");
-            // The token is read on every request, so a token refreshed in the context is picked up
-            // without recreating the service.
-            request.AddHeader("authorization", "Bearer " + _contextLocator.Get().JWTToken);
         }
     }
 
-    public class Collection
+    #region CollectionsWithItemsRequest
+
+    /// <summary>
+    /// Collections with their items
+    /// </summary>
+    public class CollectionsWithItemsRequest
     {
-        public long id { get; set; }
-        public long user_id { get; set; }
-        public string name { get; set; }
-        public bool shared { get; set; }
         /// <summary>
-        /// Nullable because the server may omit visibility.
+        /// Lowercase property names match the JSON field names of the GraphQL response.
         /// </summary>
-        public bool? is_public { get; set; }
-        public DateTime created_at { get; set; }
-        public DateTime updated_at { get; set; }
-        public string current_user_permission { get; set; }
-
-        public List<Item> items { get; set; }
-        public List<Member> members { get; set; }
-        public User user { get; set; }
-    }
-
-    public class Item
-    {
-        public long id { get; set; }
-        public string slug { get; set; }
-        public string name { get; set; }
-        public DateTime created_at { get; set; }
-        public DateTime updated_at { get; set; }
+        public Data data { get; set; }
         /// <summary>
-        /// Property names are lowercase with underscores to match the JSON field names directly.
+        /// Filled when the server reports errors; data may then be null or partial.
         /// </summary>
-        public bool long_link { get; set; }
-        public string item_type { get; set; }
-        public int view_counter { get; set; }
-        public string content_url { get; set; }
-        public string redirect_url { get; set; }
-        public object remote_url { get; set; }
-        public object source { get; set; }
-        public string thumbnail_url { get; set; }
-        public string share_url { get; set; }
-        public bool favorite { get; set; }
+        public List<Error> errors { get; set; }
+
+
+
+        /// <summary>
+        /// Collections
+        /// </summary>
+        public class Data
+        {
+            public List<Collection> collections { get; set; }
+
+            public class Collection
+            {
+                public int id { get; set; }
+                public string name { get; set; }
+                public List<Item> items { get; set; }
+
+                public class Item
+                {
+                    public int id { get; set; }
+                    public string slug { get; set; }
+                    public string name { get; set; }
+                }
+
+            }
+
+        }
+
     }
 
-    public class Member
+
+    #endregion
+
+    #region CollectionListRequest
+    /// <summary>
+    /// Collection List Request Object
+    /// </summary>
+    public class CollectionListRequest
     {
-        public long id { get; set; }
-        public long collection_id { get; set; }
-        public long user_id { get; set; }
-        public string email { get; set; }
-        public List<string> roles { get; set; }
-        public DateTime created_at { get; set; }
+        public Data data { get; set; }
+        public List<Error> errors { get; set; }
+
+
+        /// <summary>
+        /// Collections
+        /// </summary>
+        public class Data
+        {
+            public List<Collection> collections { get; set; }
+
+            public class Collection
+            {
+                public int id { get; set; }
+                public string name { get; set; }
+                public string currentUserPermission { get; set; }
+
+                /// <summary>
+                /// Get can edit status for collection
+                /// </summary>
+                public bool CanEdit
+                {
+                    get
+                    {
+                        // Only the exact, case-sensitive value "edit" grants editing; null, empty
+                        // or any other permission gives false.
+                        if (!string.IsNullOrEmpty(this.currentUserPermission) && this.currentUserPermission.Equals("edit")) return true;
+                        return false;
+                    }
+                }
+
+            }
+
+        }
+
+    }
+    #endregion
+
+    #region CollectionListOfDropRequest
+    /// <summary>
+    /// CollectionListOfDropRequest
+    /// </summary>
+    public class CollectionListOfDropRequest
+    {
+        /// <summary>
+        /// This response type has no errors list, so server errors show up only as a null data or
+        /// item.
+        /// </summary>
+        public Data data { get; set; }
+
+        /// <summary>
+        /// Collections
+        /// </summary>
+        public class Data
+        {
+            public Item item { get; set; }
+
+            public class Item
+            {
+                public List<Collection> collections { get; set; }
+
+                public class Collection
+                {
+                    public int id { get; set; }
+                    public string name { get; set; }
+                }
+
+
+            }
+
+        }
+
+    }
+    #endregion
+
+    #region Errors
+    /// <summary>
+    /// Graph QL Error
+    /// </summary> 
+    public class Error
+    {
+        public string message { get; set; }
+        public List<Location> locations { get; set; }
+        public List<string> path { get; set; }
+
+        /// <summary>
+        /// Location of Error
+        /// </summary>
+        public class Location
+        {
+            public int line { get; set; }
+            public int column { get; set; }
+        }
+
+
     }
 
-    public class User
-    {
-        public long id { get; set; }
-        public string email { get; set; }
-    }
 
-    public class Drop
-    {
-        public long id { get; set; }
-        public string slug { get; set; }
-        public string name { get; set; }
-        public DateTime updated_at { get; set; }
-        public int view_counter { get; set; }
-        public string thumbnail_url { get; set; }
-        public string share_url { get; set; }
-        public string mimetype { get; set; }
-        public long content_length { get; set; }
-        public string source_url { get; set; }
-        public string annotation_source_url { get; set; }
-        public string file_name { get; set; }
-        public long owner_id { get; set; }
-        public bool pending { get; set; }
-        public string stats_url { get; set; }
-        public bool annotatable_type { get; set; }
-        public long comments_count { get; set; }
-        public bool pro_user { get; set; }
-        public bool free_user { get; set; }
-        public List<string> collections { get; set; }
-        public User user { get; set; }
-    }
 
-    public class CollectionException : Exception
-    {
-        public CollectionException(string message, Exception inner)
-            : base(message, inner)
-        { }
-    }
+    #endregion
 }
