@@ -1,5 +1,5 @@
 // Stand-in for the product's REST API server, its S3-style upload host and its push host, on 127.0.0.1.
-// Answers the endpoints the 002 services call (sign-in with a Basic challenge, token, JWT exchange, drops,
+// Answers the endpoints the BrariVo.Data services call (sign-in with a Basic challenge, token, JWT exchange, drops,
 // uploads, comments, security, sharing, teams, plans, messages, support, accounts, SSO, v4 collections, push
 // configuration and channel auth), the sign-in redirect ("mac") and the drop and search pages the client opens in
 // the browser, from the state it keeps in memory.

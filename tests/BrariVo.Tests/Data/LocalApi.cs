@@ -11,7 +11,7 @@ namespace BrariVo.Tests.Data
 {
     /// <summary>
     /// API host on 127.0.0.1 answering every request with Status and Body, and the settings the
-    /// 002 services take from the service locator (no proxy, a user agent, this host, a token).
+    /// BrariVo.Data services take from the service locator (no proxy, a user agent, this host, a token).
     /// </summary>
     sealed class LocalApi : ServiceLocatorImplBase, IBrariVoContextLocator, IProxyHelper, IUserAgentSource, IDisposable
     {

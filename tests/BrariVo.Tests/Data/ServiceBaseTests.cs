@@ -8,7 +8,7 @@ using Xunit;
 namespace BrariVo.Tests.Data
 {
     /// <summary>
-    /// ServiceBase reached through the 002 services against a local API host.
+    /// ServiceBase reached through the BrariVo.Data services against a local API host.
     /// </summary>
     [Collection("ServiceLocator")]
     public class ServiceBaseTests : IDisposable

@@ -16,7 +16,7 @@ namespace BrariVo.Tests.Start
         public void TheExeCarriesTheVersionsVersionInfoReads()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                "..", "..", "..", "..", "..", "006_Uploadinator", "bin", "Debug", "net48", "BrariVo.exe");
+                "..", "..", "..", "..", "..", "BrariVo", "bin", "Debug", "net48", "BrariVo.exe");
             var assembly = Assembly.LoadFile(Path.GetFullPath(exe));
 
             var informational = (assembly.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using BrariVo.Common.Model;
 using ZalbeVo;
 
-// The namespace its callers (008 DropSecurityViewModel, 004 MainViewModel) import.
+// The namespace its callers (BrariVo.UI DropSecurityViewModel, BrariVo.UI.Viewer MainViewModel) import.
 namespace BrariVo.UI.AppLogic.Restrictions
 {
     /// <summary>
