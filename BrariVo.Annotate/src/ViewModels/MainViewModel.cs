@@ -1740,7 +1740,7 @@ namespace BrariVo.Annotate.ViewModels
             }
             else
             {
-                _collectionManager.GraphicQLToken = _sessionManager.Session.Account.GraphQLToken;
+                _collectionManager.GraphQLToken = _sessionManager.Session.Account.GraphQLToken;
             }
         }
 
@@ -1845,7 +1845,7 @@ namespace BrariVo.Annotate.ViewModels
             }
             else
             {
-                _collectionManager.GraphicQLToken = _sessionManager.Session.Account.GraphQLToken;
+                _collectionManager.GraphQLToken = _sessionManager.Session.Account.GraphQLToken;
             }
 
             // Existing collections are renamed before their membership changes. Rows without a

@@ -19,7 +19,7 @@ namespace BrariVo.Data.Core
         /// <summary>
         /// GraphQL authorization token
         /// </summary>
-        public string GraphicQLToken { get; set; }
+        public string GraphQLToken { get; set; }
         
         
 
@@ -176,7 +176,7 @@ namespace BrariVo.Data.Core
             {
                 // The token stays set on this instance and is used by AddHeaders in derived
                 // services.
-                GraphicQLToken = response.data.exchangeJwt.payload;
+                GraphQLToken = response.data.exchangeJwt.payload;
                 return true;
             }
 

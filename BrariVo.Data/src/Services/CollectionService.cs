@@ -251,9 +251,9 @@ namespace BrariVo.Data.Services
         /// <param name="request"></param>
         private void AddHeaders(RestRequest request)
         {
-            // GraphicQLToken is empty until GetToken succeeds, so calls made before that send
+            // GraphQLToken is empty until GetToken succeeds, so calls made before that send
             // "Bearer " with no token.
-            request.AddHeader("authorization", "Bearer " + GraphicQLToken);
+            request.AddHeader("authorization", "Bearer " + GraphQLToken);
             request.AddHeader("content-type", "application/json");
         }
     }
