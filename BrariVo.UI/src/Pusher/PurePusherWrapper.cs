@@ -114,7 +114,7 @@ namespace BrariVo.UI.Pusher
                         DebugMode = _settings.Log || _settings.UseStagingEnvironment,
                         Authorizer = new BrariVoPusherAuthorizer(authPoint, _session.Session.Account.Token),
                         IgnoreCertErrors = false,
-                        Serializer = new NetwonSoftSerializer(),
+                        Serializer = new NewtonsoftJsonSerializer(),
                         Proxy = _proxy.Reload(),
                         ProtocolVersion = ProtocolVersions.V5,
                         Encrypted = false

@@ -7,7 +7,7 @@ namespace BrariVo.UI.Pusher
     /// <summary>
     /// Json.NET adapter for PurePusher's ISerializer.
     /// </summary>
-    public class NetwonSoftSerializer : ISerializer
+    public class NewtonsoftJsonSerializer : ISerializer
     {
         public T Deserialize<T>(string json)
         {
