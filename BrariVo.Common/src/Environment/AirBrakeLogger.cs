@@ -88,7 +88,7 @@ namespace BrariVo.Common.Environment
 					{
 						try
 						{
-							string getCurrentUser = _settings.Username;
+							string userName = _settings.Username;
 							Dictionary<string, string> environments = new Dictionary<string, string>
 							{
 								{ "MachineName", System.Environment.MachineName},
@@ -124,11 +124,11 @@ namespace BrariVo.Common.Environment
 
 							// A non-empty user name replaces the dictionary, so the UserId added
 							// above is not sent.
-							if (!string.IsNullOrEmpty(getCurrentUser))
+							if (!string.IsNullOrEmpty(userName))
 							{
 								customValues = new Dictionary<string, string>
 								{
-									{ "BrariVo.UserName", getCurrentUser }
+									{ "BrariVo.UserName", userName }
 								};
 							}
 

@@ -84,7 +84,7 @@ namespace BrariVo.UI.Controls
             // both entry points measure from the same control.
             ScreenInfo screenInfo = _screenHelper.GetScreenInfo((sender as Button));
 
-            var reporWindow = Window.GetWindow(this);
+            var toolbarWindow = Window.GetWindow(this);
 
             // Encoding and audio choices are locked once recording starts. Nothing in this control
             // enables them again.
@@ -95,22 +95,22 @@ namespace BrariVo.UI.Controls
             {
                 if (ViewModel.MinimizeSystembarRecordingFullScreen) // Minimize the Recording Toolbar
                 {
-                    if (reporWindow != null)
+                    if (toolbarWindow != null)
                     {
                         // Pushes the window up so that only 2 units stay on screen. For example,
                         // an ActualHeight of 60 gives Top = -58.
-                        reporWindow.Top = 2 - reporWindow.ActualHeight;
-                        reporWindow.Left = 0;
-                        reporWindow.SizeToContent = SizeToContent.Width;
+                        toolbarWindow.Top = 2 - toolbarWindow.ActualHeight;
+                        toolbarWindow.Left = 0;
+                        toolbarWindow.SizeToContent = SizeToContent.Width;
 
                         // A taskbar entry is needed for the thumbnail buttons set up below to
                         // appear.
-                        reporWindow.ShowInTaskbar = true;
+                        toolbarWindow.ShowInTaskbar = true;
                     }
 
                     VisualStateManager.GoToState(this, "FullScreen_Recording_Minimized", false);
 
-                    if (reporWindow != null)
+                    if (toolbarWindow != null)
                     {
                         // The TaskbarItemInfo is one shared resource instance. Index 0 is the
                         // webcam button, following the order in the XAML.
@@ -133,17 +133,17 @@ namespace BrariVo.UI.Controls
                         {
                             Source = info
                         };
-                        reporWindow.SetBinding(Window.TaskbarItemInfoProperty, binding);
+                        toolbarWindow.SetBinding(Window.TaskbarItemInfoProperty, binding);
                         // Attached on each minimized full-screen start. Closing the window during
                         // a recording then cancels the recording instead of closing.
-                        reporWindow.Closing += Window_Closing;
+                        toolbarWindow.Closing += Window_Closing;
                     }
                 }
                 else
                 {
-                    if (reporWindow != null)
+                    if (toolbarWindow != null)
                     {
-                        reporWindow.SizeToContent = SizeToContent.Width;
+                        toolbarWindow.SizeToContent = SizeToContent.Width;
                     }
                     VisualStateManager.GoToState(this, "FullScreen_Recording", false);
                 }
