@@ -163,7 +163,7 @@ namespace BrariVo.Common.RecordingV2
 
 		public override bool Equals(object obj)
 		{
-			return obj is Window W && (IntPtr)W.Handle == Handle;
+			return obj is Window W && W.Handle == Handle;
 		}
 
 		public override int GetHashCode()
@@ -177,8 +177,8 @@ namespace BrariVo.Common.RecordingV2
 		/// </summary>
 		public static bool operator ==(Window W1, Window W2)
 		{
-			var H1 = (IntPtr?)W1?.Handle;
-			var H2 = (IntPtr?)W2?.Handle;
+			var H1 = W1?.Handle;
+			var H2 = W2?.Handle;
 
 
 			if (H1.HasValue != H2.HasValue)

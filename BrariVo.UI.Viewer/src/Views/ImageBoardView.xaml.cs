@@ -120,7 +120,7 @@ namespace BrariVo.UI.Viewer.Views
                     {
                         var result = FindItemsPanel<T>(child);
                         if (result != null)
-                            return (T)(object)result;
+                            return result;
                     }
                 }
             }

@@ -1531,11 +1531,11 @@ namespace BrariVo.UI.AppLogic
             {
                 foreach (KeyValuePair<string, IAnnotateWindow> kvp in _annotateWindows)
                 {
-                    // Annotate windows are cast to Window through object, so every IAnnotateWindow
+                    // Annotate windows are cast to Window, so every IAnnotateWindow
                     // implementation must derive from Window. Minimized ones are restored before
                     // activation.
-                    if (((Window)(object)kvp.Value).WindowState == System.Windows.WindowState.Minimized)
-                        ((Window)(object)kvp.Value).WindowState = System.Windows.WindowState.Normal;
+                    if (((Window)kvp.Value).WindowState == System.Windows.WindowState.Minimized)
+                        ((Window)kvp.Value).WindowState = System.Windows.WindowState.Normal;
                     kvp.Value.Activate();
                 }
             }
