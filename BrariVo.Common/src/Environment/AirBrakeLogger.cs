@@ -210,8 +210,7 @@ namespace BrariVo.Common.Environment
 			{
 				try
 				{
-					string myIP = String.Empty;
-					myIP = new WebClient().DownloadString("http://checkip.dyndns.org/");
+					string myIP = new WebClient().DownloadString("http://checkip.dyndns.org/");
 					// Takes the first dotted quad in the response; no match throws into the catch.
 					myIP = new Regex(@"\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}").Matches(myIP)[0].ToString();
 					_publicIP = myIP;

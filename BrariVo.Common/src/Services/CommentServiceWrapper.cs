@@ -62,7 +62,6 @@ namespace BrariVo.Common.Services
 
         public Task DeleteCommentAsync(DropItem drop, CommentItem item)
         {
-            var url = drop.Data.CommentsUrl + "/" + item.Data.Id;
             return _commentService.DeleteCommentAsync(drop.Data, item.Data);
         }
 

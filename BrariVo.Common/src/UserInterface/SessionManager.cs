@@ -159,7 +159,6 @@ namespace BrariVo.Common.UserInterface
         private async Task<BrariVoUser> SignInAsync()
         {
             var username = _settings.Username;
-            var passwordHash = _settings.PasswordHash;
             var authToken = _settings.AuthToken;
             var jwtToken = _settings.JWTToken;
 

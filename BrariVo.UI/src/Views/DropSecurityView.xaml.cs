@@ -51,7 +51,6 @@ namespace BrariVo.UI.Views
 
         private void exp_Expanded(object sender, System.Windows.RoutedEventArgs e)
         {
-            var bla = (Expander)sender;
         }
 
         /// <summary>
