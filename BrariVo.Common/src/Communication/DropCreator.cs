@@ -234,10 +234,9 @@ namespace BrariVo.Common.Communication
         public async Task<DropItem> UploadText(string text, string fileName, BrariVoItem toReplace = null)
         {
             // Falls back to the overload that supplies a time-stamped name, so this won't loop
-            // while AppendTimeToName returns a non-blank name. The fallback passes null for
-            // toReplace.
+            // while AppendTimeToName returns a non-blank name. The fallback passes toReplace on.
             if (string.IsNullOrWhiteSpace(fileName))
-                return await UploadText(text, toReplace: null);
+                return await UploadText(text, toReplace: toReplace);
 
             // The text is written to the drop temp cache with ".txt" appended to fileName. An
             // existing file of that name is overwritten.

@@ -125,6 +125,8 @@ namespace BrariVo.Tests.Api
             var creator = _app.Get<IDropCreator>();
 
             var note = await creator.UploadText("Buy milk", "groceries.txt");
+            // A blank name takes a time-stamped one and still replaces the drop it is given.
+            Assert.Equal(note.Data.Id, (await creator.UploadText("Buy bread", " ", note.Data)).Data.Id);
             await creator.AddBookmark("https://example.org/article");
 
             var items = await _app.Get<IItemService>().GetItemsAsync();
