@@ -135,7 +135,7 @@ namespace BrariVo.UI.ViewModels
             get => _IsRecording;
             set
             {
-                if (Set(IsRecording_Property, ref _IsRecording, value))
+                if (Set(IsRecording_Property, ref _IsRecording, value) && Toolbar != null)
                     RefreshButtonsVisibility(Toolbar);
             }
         }
@@ -1012,17 +1012,18 @@ namespace BrariVo.UI.ViewModels
         {
             try
             {
-                // Exception.Data.Add throws on a duplicate key, as does any null _recorder or
-                // Toolbar here; the outer catch then only logs and drops the recorder reference.
+                // Exception.Data.Add throws on a duplicate key; the outer catch then only logs and
+                // drops the recorder reference. After OnComplete has disposed the instance,
+                // _recorder and Toolbar are null and their entries are left empty.
                 ex.Data.Add("screen_count", System.Windows.Forms.Screen.AllScreens.Length.ToString());
-                ex.Data.Add("screen", _recorder.ScreenName);
-                ex.Data.Add("recording_mode", Toolbar.Mode.ToString());
+                ex.Data.Add("screen", _recorder?.ScreenName);
+                ex.Data.Add("recording_mode", Toolbar?.Mode.ToString());
                 ex.Data.Add("recording_area", string.Format("{0}x{1}", SelectedArea.Width, SelectedArea.Height));
-                ex.Data.Add("audio_on", _recorder.IncludeAudio);
-                ex.Data.Add("audio_source", Toolbar.DefaultAudioSource);
+                ex.Data.Add("audio_on", _recorder?.IncludeAudio);
+                ex.Data.Add("audio_source", Toolbar?.DefaultAudioSource);
                 ex.Data.Add("webcam_on", pipUsed);
-                ex.Data.Add("time_recorded", _recorder.TimeSpan);
-                ex.Data.Add("output_format", _recorder.IsGif ? "gif" : "mp4");
+                ex.Data.Add("time_recorded", _recorder?.TimeSpan);
+                ex.Data.Add("output_format", _recorder == null ? null : _recorder.IsGif ? "gif" : "mp4");
                 // The diagnostic keys below describe the session state at the time of failure.
                 Task.Delay(800);
                 if (File.Exists(_logfile))
