@@ -57,11 +57,12 @@ namespace BrariVo.UI.Pusher.Connections.TEST
 
         /// <summary>
         /// After resume the old socket may look alive but be dead, so it is closed, given 5 seconds
-        /// to settle, then rebuilt.
+        /// to settle, then rebuilt. A connection that Close has shut (its socket is null) stays shut
+        /// until the next Open.
         /// </summary>
         private async void SystemEvents_PowerModeChanged(object sender, PowerModeChangedEventArgs e)
         {
-            if (e.Mode == Microsoft.Win32.PowerModes.Resume)
+            if (e.Mode == Microsoft.Win32.PowerModes.Resume && _socket != null)
             {
 
                 if (_socket != null && _socket.State != WebSocket4Net.WebSocketState.Closed)
